@@ -1,4 +1,3 @@
-public delegate void ADBehaviorADDidClick();
 
 public class ADBehavior
 {		

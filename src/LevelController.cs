@@ -7,40 +7,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using IxriTra;
 
-public enum CardSuit
-{
-    Club,
-    Diamond,
-    Heart,
-    Spade
-}
-
-public enum CardPlaceType
-{
-    Tableau,
-    Foundation,
-    Waste,
-    Stock
-}
-
-public enum CardActionType
-{
-    MoveCard,
-    MoveAndReveal,
-    UseStock,
-    MagicMove,
-    MagicMoveAndReveal
-}
-
-public enum GameMode
-{
-    Winning,
-    DailyChallenge,
-    Random,
-    Vegas,
-    Quick
-}
-
 public class LevelController : MonoBehaviour
 {
     [Header("Prefabs & GameObjects")]

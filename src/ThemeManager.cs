@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.IO;
 
-public delegate void ThemeResourceLoadedCallback();
 public class ThemeManager : MonoBehaviour {
 	public  static ThemeManager manager;
 

@@ -25,3 +25,19 @@ public delegate void ChallengeCallback (ChallengeModel model);
 public delegate void AnimCallback();
 public delegate void GetThemeCallback(ThemeModel model);
 public delegate void FlagCallback(FlagModel model);
+
+public static class ListExtensions
+{
+	/// <summary>
+	/// Shuffles the list in place (Fisher-Yates) with Unity's Random.
+	/// </summary>
+	public static void Shuffle<T>(this IList<T> list)
+	{
+		for (int i = list.Count - 1; i > 0; i--) {
+			int j = Random.Range(0, i + 1);
+			T tmp = list[i];
+			list[i] = list[j];
+			list[j] = tmp;
+		}
+	}
+}

@@ -54,7 +54,7 @@ namespace IxriTra{
 		}
 
 		public bool IsFaceBook(){
-			return ad_network == (int)ADNetworkType.Audience;
+			return ad_network == (int)ADNetworkType.AudienceNetwork;
 		}
 		public bool IsAdmob(){
 			return ad_network == (int)ADNetworkType.Admob;
@@ -74,7 +74,7 @@ namespace IxriTra{
 			}
 			ADKeyStyleType result = ADKeyStyleType.None;
 			foreach (AD ad in adConfig.ads) {
-				if (ad.IsFaceBook () && ad.key_style != (int)ADKeyStyleType.FullScr) {
+				if (ad.IsFaceBook () && ad.key_style != (int)ADKeyStyleType.Interstitial) {
 					result = (ADKeyStyleType)ad.key_style;	
 					break;
 				}
@@ -103,7 +103,7 @@ namespace IxriTra{
 		public static ADConfig MagicRewardADConfig(){
 			configs = LoadADConfigs ();
 			if (configs == null || configs.magic_video == null || configs.magic_video.ads == null) {
-				AD[] ads = new AD[] { new AD ((int)ADNetworkType.Audience, "YOUR_FB_MAGIC_VIDEO_PLACEMENT_ID", 1),
+				AD[] ads = new AD[] { new AD ((int)ADNetworkType.AudienceNetwork, "YOUR_FB_MAGIC_VIDEO_PLACEMENT_ID", 1),
 					new AD ((int)ADNetworkType.Admob, "YOUR_ADMOB_MAGIC_VIDEO_AD_UNIT_ID", 2)
 				};
 				return new ADConfig () { enable = 1
@@ -124,8 +124,8 @@ namespace IxriTra{
 
 			bool loaded = IsConfigLoaded ();
 			if (!loaded || configs.first_flip_reward == null || configs.first_flip_reward.ads == null) {
-				AD[] ads = new AD[] { new AD ((int)ADNetworkType.Audience, "YOUR_FB_FIRST_FLIP_REWARD_PLACEMENT_ID", 1),
-					new AD ((int)ADNetworkType.Unity, "flip_reward_video", 2) 
+				AD[] ads = new AD[] { new AD ((int)ADNetworkType.AudienceNetwork, "YOUR_FB_FIRST_FLIP_REWARD_PLACEMENT_ID", 1),
+					new AD ((int)ADNetworkType.UnityAds, "flip_reward_video", 2) 
 				};
 				return new ADConfig () { enable = 1
 					, ads = ads };
@@ -144,8 +144,8 @@ namespace IxriTra{
 
 			bool loaded = IsConfigLoaded ();
 			if (!loaded || configs.flip_reward == null || configs.flip_reward.ads == null) {
-				AD[] ads = new AD[] { new AD ((int)ADNetworkType.Audience, "YOUR_FB_FLIP_REWARD_PLACEMENT_ID", 1),
-					new AD ((int)ADNetworkType.Unity, "flip_reward_video", 2) 
+				AD[] ads = new AD[] { new AD ((int)ADNetworkType.AudienceNetwork, "YOUR_FB_FLIP_REWARD_PLACEMENT_ID", 1),
+					new AD ((int)ADNetworkType.UnityAds, "flip_reward_video", 2) 
 				};
 				return new ADConfig () { enable = 1
 					, ads = ads };
