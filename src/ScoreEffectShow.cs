@@ -59,6 +59,7 @@ public class ScoreEffectShow : MonoBehaviour
 			return;
 		}
 		GameObject effect = Instantiate(effectPrefab, effectParent);
+		effect.SetActive(true);
 		// The depth stays the prefab's, so the text keeps drawing over the cards.
 		float z = effect.transform.position.z;
 		effect.transform.position = new Vector3(position.x, position.y, z);
