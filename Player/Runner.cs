@@ -121,7 +121,7 @@ namespace Player
 
 		static string PathOf(Transform t) { return Transform.PathOf(t); }
 
-		/// <summary>Each active Text, each open panel and each card of the table.</summary>
+		/// <summary>Each open panel, each active Text and each card of the table, then a line "--".</summary>
 		public string Screen()
 		{
 			var sb = new StringBuilder();
@@ -139,12 +139,12 @@ namespace Player
 				if (renderer != null && renderer.sprite != null) sb.Append(" sprite ").Append(renderer.sprite.name);
 				sb.Append('\n');
 			}
-			return sb.ToString();
+			return sb.Append("--\n").ToString();
 		}
 
 		static bool IsPanel(GameObject go)
 		{
-			string n = go.name;
+			string n = go.name.Replace("(Clone)", "");
 			return n.EndsWith("Panel") || n.EndsWith("Dialog") || n.EndsWith("Dlg") || n.EndsWith("Menu");
 		}
 

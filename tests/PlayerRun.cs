@@ -1,0 +1,76 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+
+/// <summary>Runs the start program as a player does: a new process over a data folder, commands on standard input.</summary>
+class PlayerRun
+{
+	public readonly string DataDir = Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
+	public readonly Dictionary<string, string> Settings = new Dictionary<string, string> { { "GAME_RANDOM_SEED", "7" } };
+	public string Errors { get; private set; }
+
+	public PlayerRun() { Directory.CreateDirectory(DataDir); }
+
+	/// <summary>Runs the commands in a new start of the game and returns what it printed.</summary>
+	public string Run(params string[] commands)
+	{
+		var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Player.dll"))
+		{
+			RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false
+		};
+		info.Environment["GAME_DATA_DIR"] = DataDir;
+		foreach (var s in Settings) info.Environment[s.Key] = s.Value;
+		using (Process p = Process.Start(info))
+		{
+			var error = p.StandardError.ReadToEndAsync();
+			p.StandardInput.Write(string.Join("\n", commands) + "\n");
+			p.StandardInput.Close();
+			string output = p.StandardOutput.ReadToEnd();
+			if (!p.WaitForExit(120000)) p.Kill();
+			Errors = error.Result;
+			return output;
+		}
+	}
+
+	/// <summary>The screens printed by a run, one block each.</summary>
+	public static List<string[]> Screens(string output)
+	{
+		return ("\n" + output).Split("\n--\n", StringSplitOptions.RemoveEmptyEntries)
+			.Select(s => s.Split('\n', StringSplitOptions.RemoveEmptyEntries)).Where(s => s.Length > 0).ToList();
+	}
+
+	/// <summary>The cards of a screen: face name (or "back") and position.</summary>
+	public static List<string> Cards(string[] screen) { return screen.Where(l => l.StartsWith("card ")).ToList(); }
+}
+
+/// <summary>What a printed screen shows.</summary>
+static class ScreenText
+{
+	public const string Stock = "tap 996 1669";
+
+	/// <summary>The face-up cards, in the order printed.</summary>
+	public static List<string> Faces(string[] screen)
+	{
+		return screen.Where(l => l.StartsWith("card ") && !l.StartsWith("card back")).Select(l => l.Substring(5, l.IndexOf(" at ") - 5)).ToList();
+	}
+
+	public static int StockCount(string[] screen) { return screen.Count(l => l.StartsWith("card back at (4.56, 7.09)")); }
+
+	/// <summary>The text of the first active Text whose path ends with the name.</summary>
+	public static string Text(string[] screen, string name)
+	{
+		string line = screen.FirstOrDefault(l => l.StartsWith("text ") && l.Substring(5, l.IndexOf(": ") - 5).EndsWith(name));
+		return line == null ? null : line.Substring(line.IndexOf(": ") + 2);
+	}
+
+	public static bool Panel(string[] screen, string name) { return screen.Any(l => l.StartsWith("panel ") && l.EndsWith(name)); }
+
+	/// <summary>Where a card is, as "(x, y)".</summary>
+	public static string Where(string[] screen, string card)
+	{
+		string line = screen.First(l => l.StartsWith("card " + card + " at "));
+		return line.Substring(line.IndexOf(" at ") + 4, line.IndexOf(" order") - line.IndexOf(" at ") - 4);
+	}
+}
