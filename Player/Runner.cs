@@ -121,7 +121,7 @@ namespace Player
 
 		static string PathOf(Transform t) { return Transform.PathOf(t); }
 
-		/// <summary>Each open panel, each active Text and each card of the table, then a line "--".</summary>
+		/// <summary>Each open panel, each active Text, each hint highlight and each card of the table, then a line "--".</summary>
 		public string Screen()
 		{
 			var sb = new StringBuilder();
@@ -130,6 +130,8 @@ namespace Player
 				sb.Append("panel ").Append(PathOf(go.transform)).Append('\n');
 			foreach (Text text in active.SelectMany(o => o.GetComponents<Text>()).Where(t => t.enabled && !string.IsNullOrEmpty(t.text)))
 				sb.Append("text ").Append(PathOf(text.transform)).Append(": ").Append(text.text.Replace("\n", "\\n")).Append('\n');
+			foreach (Highlight h in active.SelectMany(o => o.GetComponents<Highlight>()))
+				sb.Append(string.Format(CultureInfo.InvariantCulture, "highlight at ({0:F2}, {1:F2})\n", h.transform.position.x, h.transform.position.y));
 			foreach (Card card in Cards())
 			{
 				Vector3 p = card.obj.transform.position;

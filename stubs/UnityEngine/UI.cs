@@ -204,19 +204,21 @@ namespace UnityEngine.UI
 		public Image image { get { return targetGraphic as Image ?? GetComponent<Image>(); } set { targetGraphic = value; } }
 	}
 
-	public class Button : Selectable, IPointerClickHandler
+	public class Button : Selectable, IPointerClickHandler, ICloneState
 	{
 		public class ButtonClickedEvent : UnityEvent { }
 		public ButtonClickedEvent onClick = new ButtonClickedEvent();
+		void ICloneState.AfterClone() { onClick = (ButtonClickedEvent)onClick.CopyPersistent(); }
 		public void OnPointerClick(PointerEventData eventData)
 		{
 			if (interactable && isActiveAndEnabled) onClick.Invoke();
 		}
 	}
 
-	public class ScrollRect : UIBehaviour
+	public class ScrollRect : UIBehaviour, ICloneState
 	{
 		public class ScrollRectEvent : UnityEvent<Vector2> { }
+		void ICloneState.AfterClone() { onValueChanged = (ScrollRectEvent)onValueChanged.CopyPersistent(); }
 		public RectTransform content;
 		public RectTransform viewport;
 		public bool horizontal = true, vertical = true;
