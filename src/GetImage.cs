@@ -89,6 +89,18 @@ public class GetImage : MonoBehaviour
 	}
 
 	/// <summary>
+	/// The image file as a texture (its size taken from the file), or null when it is missing or no image.
+	/// </summary>
+	static Texture2D LoadTexture(string path, int width, int height)
+	{
+		byte[] bytes = GetImageByte(path);
+		if (bytes == null)
+			return null;
+		Texture2D tex = new Texture2D(width, height);
+		return tex.LoadImage(bytes) ? tex : null;
+	}
+
+	/// <summary>
 	/// Joins the theme unpacked in folder: its card face, card back and background go to the front
 	/// of ThemeManager's lists (after the default), each theme panel adds the new item, the lock
 	/// masks follow their themes, and the store item shows as downloaded.
@@ -106,19 +118,15 @@ public class GetImage : MonoBehaviour
 		if (details.cardface != null && !string.IsNullOrEmpty(details.cardface.id)
 			&& !manager.cardFaceIdList.Contains(details.cardface.id))
 		{
-			string path = folder + "/" + details.cardface.file;
-			if (File.Exists(path))
+			Texture2D tex = LoadTexture(folder + "/" + details.cardface.file, 1872, 872);
+			if (tex != null)
 			{
-				Texture2D tex = new Texture2D(1872, 872);
-				if (tex.LoadImage(GetImageByte(path)))
+				manager.cardFaceIdList.Insert(1, details.cardface.id);
+				manager.cardfaces.Insert(1, tex);
+				manager.JoinNewCardface(tex);
+				if (CardThemePanel.cardThemePanel != null)
 				{
-					manager.cardFaceIdList.Insert(1, details.cardface.id);
-					manager.cardfaces.Insert(1, tex);
-					manager.JoinNewCardface(tex);
-					if (CardThemePanel.cardThemePanel != null)
-					{
-						CardThemePanel.cardThemePanel.AddThemeCards();
-					}
+					CardThemePanel.cardThemePanel.AddThemeCards();
 				}
 			}
 		}
@@ -128,19 +136,15 @@ public class GetImage : MonoBehaviour
 		if (details.cardback != null && !string.IsNullOrEmpty(details.cardback.id)
 			&& !manager.cardBackIdList.Contains(details.cardback.id))
 		{
-			string path = folder + "/" + details.cardback.file;
-			if (File.Exists(path))
+			Texture2D tex = LoadTexture(folder + "/" + details.cardback.file, 144, 218);
+			if (tex != null)
 			{
-				Texture2D tex = new Texture2D(144, 218);
-				if (tex.LoadImage(GetImageByte(path)))
+				Sprite sp = Sprite.Create(tex, new Rect(0, 0, 144, 218), new Vector2(0.5f, 0.5f));
+				manager.cardBackIdList.Insert(1, details.cardback.id);
+				manager.cardbacks.Insert(1, sp);
+				if (CardBackPanel.cardbackpanel != null)
 				{
-					Sprite sp = Sprite.Create(tex, new Rect(0, 0, 144, 218), new Vector2(0.5f, 0.5f));
-					manager.cardBackIdList.Insert(1, details.cardback.id);
-					manager.cardbacks.Insert(1, sp);
-					if (CardBackPanel.cardbackpanel != null)
-					{
-						CardBackPanel.cardbackpanel.AddThemeCardbacks();
-					}
+					CardBackPanel.cardbackpanel.AddThemeCardbacks();
 				}
 			}
 		}
@@ -150,19 +154,15 @@ public class GetImage : MonoBehaviour
 		if (details.bg != null && !string.IsNullOrEmpty(details.bg.id)
 			&& !manager.backgroundIdList.Contains(details.bg.id))
 		{
-			string path = folder + "/" + details.bg.file;
-			if (File.Exists(path))
+			Texture2D tex = LoadTexture(folder + "/" + details.bg.file, 1080, 1920);
+			if (tex != null)
 			{
-				Texture2D tex = new Texture2D(1080, 1920);
-				if (tex.LoadImage(GetImageByte(path)))
+				Sprite sp = Sprite.Create(tex, new Rect(0, 0, 1080, 1920), new Vector2(0.5f, 0.5f));
+				manager.backgroundIdList.Insert(1, details.bg.id);
+				manager.backgrounds.Insert(1, sp);
+				if (BackgroundThemePanel.backgroundthemepanel != null)
 				{
-					Sprite sp = Sprite.Create(tex, new Rect(0, 0, 1080, 1920), new Vector2(0.5f, 0.5f));
-					manager.backgroundIdList.Insert(1, details.bg.id);
-					manager.backgrounds.Insert(1, sp);
-					if (BackgroundThemePanel.backgroundthemepanel != null)
-					{
-						BackgroundThemePanel.backgroundthemepanel.AddThemeBg();
-					}
+					BackgroundThemePanel.backgroundthemepanel.AddThemeBg();
 				}
 			}
 		}
