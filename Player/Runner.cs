@@ -39,12 +39,30 @@ namespace Player
 			for (float t = 0; t < seconds - FrameTime / 2 && !Quit; t += FrameTime) Frame();
 		}
 
+		/// <summary>A touch: the game reads Input, and the UI object under it, if any, is pressed as the event system does.</summary>
 		public void Tap(float x, float y)
 		{
+			GameObject ui = UIAt(new Vector2(x, y));
 			Input.SetMouse(new Vector3(x, y), true);
 			Frame();
 			Input.SetMouse(new Vector3(x, y), false);
+			if (ui != null && ui.activeInHierarchy) ExecuteEvents.Press(ui);
 			Frame();
+		}
+
+		/// <summary>
+		/// The object that takes a press at screen pixel p: the last drawn raycast target whose rect holds p
+		/// (later in the hierarchy draws on top), or its nearest parent with a pointer handler.
+		/// </summary>
+		static GameObject UIAt(Vector2 p)
+		{
+			Graphic top = null;
+			foreach (GameObject root in Engine.AllObjects().Where(o => o.transform.parent == null && o.activeInHierarchy))
+				foreach (Graphic g in root.GetComponentsInChildren<Graphic>())
+					if (g.raycastTarget && g.enabled && g.rectTransform != null && g.rectTransform.ScreenRect().Contains(p)) top = g;
+			for (Transform t = top == null ? null : top.transform; t != null; t = t.parent)
+				if (t.GetComponent<IPointerClickHandler>() != null || t.GetComponent<IPointerDownHandler>() != null) return t.gameObject;
+			return null;
 		}
 
 		public void Drag(float x1, float y1, float x2, float y2)
@@ -121,7 +139,10 @@ namespace Player
 
 		static string PathOf(Transform t) { return Transform.PathOf(t); }
 
-		/// <summary>Each open panel, each active Text, each hint highlight and each card of the table, then a line "--".</summary>
+		/// <summary>
+		/// Each open panel, each active Text, each hint highlight, each card of the table and the theme ids in
+		/// use, then a line "--".
+		/// </summary>
 		public string Screen()
 		{
 			var sb = new StringBuilder();
@@ -141,7 +162,15 @@ namespace Player
 				if (renderer != null && renderer.sprite != null) sb.Append(" sprite ").Append(renderer.sprite.name);
 				sb.Append('\n');
 			}
+			if (ThemeManager.manager != null)
+				sb.Append("theme face ").Append(Field(ThemeManager.manager, "cardFaceId")).Append(" back ").Append(Field(ThemeManager.manager, "cardBackId"))
+					.Append(" background ").Append(Field(ThemeManager.manager, "backgroundId")).Append('\n');
 			return sb.Append("--\n").ToString();
+		}
+
+		static object Field(object o, string name)
+		{
+			return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
 		}
 
 		static bool IsPanel(GameObject go)
@@ -161,8 +190,7 @@ namespace Player
 		{
 			GameObject level = LevelController.level;
 			if (level == null) return new List<Card>();
-			var field = typeof(LevelController).GetField("cards", BindingFlags.Instance | BindingFlags.NonPublic);
-			var cards = field.GetValue(level.GetComponent<LevelController>()) as List<Card>;
+			var cards = Field(level.GetComponent<LevelController>(), "cards") as List<Card>;
 			return cards == null ? new List<Card>() : cards.Where(c => c.obj != null).ToList();
 		}
 	}

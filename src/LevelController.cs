@@ -1157,7 +1157,7 @@ public class LevelController : MonoBehaviour
 
     public void OnMenuStoreClick()
     {
-        themePanel.SetActive(false);
+        HideThemePanel();
         if (!bottomBarHidden)
         {
             SwitchBottomBar();

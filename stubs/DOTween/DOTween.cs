@@ -1,6 +1,6 @@
 // Stand-in for DOTween (DG.Tweening): tweens that move, scale, rotate and fade engine objects over game time
 // with their eases, delays and loops (restart, yoyo, endless), OnComplete, Kill and Pause, and sequences that
-// chain tweens, intervals and callbacks. Every live tween is advanced once a frame from Engine.LateFrame; a
+// chain tweens, intervals and callbacks. Every live tween is advanced once a frame from Engine.AfterUpdate; a
 // tween made during a frame starts counting from that frame's time, so its duration is kept in game time.
 using System;
 using System.Collections.Generic;
@@ -23,7 +23,7 @@ namespace DG.Tweening
 
 		static DOTween()
 		{
-			Engine.LateFrame += Update;
+			Engine.AfterUpdate += Update;
 			Engine.Resetting += () => live.Clear();
 		}
 

@@ -30,8 +30,11 @@ namespace UnityEngine
 		static readonly List<AsyncOperation> operations = new List<AsyncOperation>();
 		static int suspended;
 		static GameObject mouseTarget;
-		/// <summary>Run after the behaviours' updates in every frame (the tween engine hooks in here).</summary>
-		public static event Action<float> LateFrame;
+		/// <summary>
+		/// Run in every frame after the behaviours' Update and before coroutines resume, where a component's own
+		/// Update would run (the tween engine hooks in here).
+		/// </summary>
+		public static event Action<float> AfterUpdate;
 		/// <summary>Run by Reset, for stand-ins that keep their own state across frames.</summary>
 		public static event Action Resetting;
 		/// <summary>How many exceptions scripts have thrown; each is logged as Unity logs it.</summary>
@@ -236,12 +239,12 @@ namespace UnityEngine
 			MouseMessages();
 			foreach (MonoBehaviour b in Running()) if (b.isActiveAndEnabled) Invoke(b, "FixedUpdate", null, false);
 			foreach (MonoBehaviour b in Running()) if (b.isActiveAndEnabled && b.started) Invoke(b, "Update", null, false);
+			if (AfterUpdate != null)
+			{
+				try { AfterUpdate(dt); } catch (Exception e) { LogException(e); }
+			}
 			RunCoroutines();
 			foreach (MonoBehaviour b in Running()) if (b.isActiveAndEnabled && b.started) Invoke(b, "LateUpdate", null, false);
-			if (LateFrame != null)
-			{
-				try { LateFrame(dt); } catch (Exception e) { LogException(e); }
-			}
 			foreach (MonoBehaviour b in Running()) if (b.isActiveAndEnabled) Invoke(b, "OnGUI", null, false);
 			FlushDestroy();
 			Input.EndFrame();
