@@ -29,6 +29,7 @@ namespace Player
 			UnityPlayerActivity.OnCreate();
 			Scenes.Register();
 			Scenes.Boot();
+			UnityPlayerActivity.OnGameStarted();
 			Wait(1);
 		}
 

@@ -17,15 +17,9 @@ public class LoseTests
 		// Kings and twos alone on the table, nothing in stock, waste or foundations: no card can move.
 		var piles = new[] { (Spade, 13), (Heart, 13), (Club, 13), (Diamond, 13), (Spade, 2), (Heart, 2), (Club, 2) }
 			.Select(c => new List<Card> { new Card(c.Item1, c.Item2, true) }).ToArray();
-		string previous = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", player.DataDir);
-		GameState.SaveGameState(new GameState
-		{
-			cards = piles.SelectMany(p => p).ToList(), actions = new Stack<CardAction>(), tableauStacks = piles,
-			stockCards = new List<Card>(), wasteCards = new List<Card>(),
-			foundationStacks = Enumerable.Range(0, 4).Select(i => new Stack<Card>()).ToArray(), gameMode = GameMode.Vegas, isVegasMode = true
-		});
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", previous);
+		GameState state = SavedGames.Board(piles, Enumerable.Range(0, 4).Select(i => new Stack<Card>()).ToArray(), GameMode.Vegas);
+		state.isVegasMode = true;
+		SavedGames.Save(player.DataDir, state);
 
 		// Under Vegas scoring in draw one the waste is never dealt again.
 		var s = PlayerRun.Screens(player.Run("wait 3", "click BottomBar/HintButton", "wait 2", "screen"))[0];

@@ -74,3 +74,45 @@ static class ScreenText
 		return line.Substring(line.IndexOf(" at ") + 4, line.IndexOf(" order") - line.IndexOf(" at ") - 4);
 	}
 }
+
+/// <summary>Saved games (gs.dat) written by the game's own GameState, for a start to restore.</summary>
+static class SavedGames
+{
+	public static GameState Board(List<Card>[] tableau, Stack<Card>[] foundations, GameMode mode)
+	{
+		var cards = tableau.SelectMany(p => p).Concat(foundations.SelectMany(f => f)).ToList();
+		return new GameState
+		{
+			cards = cards, actions = new Stack<CardAction>(), tableauStacks = tableau, stockCards = new List<Card>(),
+			wasteCards = new List<Card>(), foundationStacks = foundations, gameMode = mode
+		};
+	}
+
+	/// <summary>Every card home but the king of hearts, alone in the first column.</summary>
+	public static GameState OneMoveFromWin(GameMode mode, ChallengeInfo challenge)
+	{
+		var foundations = new[] { CardSuit.Spade, CardSuit.Diamond, CardSuit.Club, CardSuit.Heart }.Select(suit =>
+		{
+			var stack = new Stack<Card>();
+			for (int v = 1; v <= (suit == CardSuit.Heart ? 12 : 13); v++) stack.Push(new Card(suit, v, true));
+			return stack;
+		}).ToArray();
+		var tableau = Enumerable.Range(0, 7).Select(i => new List<Card>()).ToArray();
+		tableau[0].Add(new Card(CardSuit.Heart, 13, true));
+		GameState state = Board(tableau, foundations, mode);
+		state.challengeInfo = challenge;
+		return state;
+	}
+
+	/// <summary>
+	/// Saves the state into a data folder through GameState.SaveGameState; callers sit in the "engine"
+	/// collection, as it points the data folder setting away for a moment.
+	/// </summary>
+	public static void Save(string dataDir, GameState state)
+	{
+		string previous = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+		try { GameState.SaveGameState(state); }
+		finally { Environment.SetEnvironmentVariable("GAME_DATA_DIR", previous); }
+	}
+}

@@ -3,7 +3,9 @@
 // unpaid: never unlocked, and a purchase replies "0" to the level object), analytics and share calls
 // (a log line each), the default background and the rating prompt. OnCreate hands the scripts the ad
 // setup file, as the real activity delivers it into the data folder.
-// Settings: GAME_DEVICE_ID (else an id kept in PlayerPrefs), GAME_DAILY_PUSH=1 (launched from the push).
+// Once the game runs, it hands the theme manager the install's campaign name, as the real activity does.
+// Settings: GAME_DEVICE_ID (else an id kept in PlayerPrefs), GAME_DAILY_PUSH=1 (launched from the push),
+// GAME_CAMPAIGN (the campaign name, e.g. "winter-(girl)").
 using System;
 using System.IO;
 using UnityEngine;
@@ -14,6 +16,8 @@ namespace com.elsafen.solitaire
 	{
 		/// <summary>The GameObject that receives the host's replies (UnitySendMessage).</summary>
 		public const string LevelObject = "GameController";
+		/// <summary>The GameObject holding the theme manager, which receives the campaign name.</summary>
+		public const string ThemeObject = "Loading";
 		const int WinsBeforeRating = 3;
 
 		static void Log(string line) { Console.Error.WriteLine("[host] " + line); }
@@ -22,6 +26,14 @@ namespace com.elsafen.solitaire
 		{
 			string source = Path.Combine(AppContext.BaseDirectory, "adsconfig.json");
 			if (File.Exists(source)) File.Copy(source, Path.Combine(Application.persistentDataPath, "adsconfig.json"), true);
+		}
+
+		/// <summary>Sends the campaign name, if any, to the theme manager.</summary>
+		public static void OnGameStarted()
+		{
+			string campaign = Environment.GetEnvironmentVariable("GAME_CAMPAIGN");
+			GameObject themes = GameObject.Find(ThemeObject);
+			if (!string.IsNullOrEmpty(campaign) && themes != null) themes.SendMessage("OnCampaignName", campaign);
 		}
 
 		public static string getAndroidUuid()

@@ -172,7 +172,18 @@ namespace UnityEngine
 			catch (Exception e) { failure = e.Message; }
 		}
 
-		public bool isDone { get { return request == null || request.IsCompleted; } }
+		/// <summary>
+		/// The frames run on a simulated clock, far faster than a network, so asking waits for the reply: a
+		/// request takes one frame of game time whatever the machine's speed.
+		/// </summary>
+		public bool isDone
+		{
+			get
+			{
+				if (request != null) ((IAsyncResult)request).AsyncWaitHandle.WaitOne(client.Timeout);
+				return true;
+			}
+		}
 		public override bool keepWaiting { get { return !isDone; } }
 		public float progress { get { return isDone ? 1 : 0.5f; } }
 		void Complete()
