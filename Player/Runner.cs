@@ -141,8 +141,8 @@ namespace Player
 		static string PathOf(Transform t) { return Transform.PathOf(t); }
 
 		/// <summary>
-		/// Each open panel, each active Text, each hint highlight, each card of the table and the theme ids in
-		/// use, then a line "--".
+		/// Each open panel, each active Text, each option switch (on or off), each hint highlight, each card of the
+		/// table and the theme ids in use, then a line "--".
 		/// </summary>
 		public string Screen()
 		{
@@ -152,6 +152,8 @@ namespace Player
 				sb.Append("panel ").Append(PathOf(go.transform)).Append('\n');
 			foreach (Text text in active.SelectMany(o => o.GetComponents<Text>()).Where(t => t.enabled && !string.IsNullOrEmpty(t.text)))
 				sb.Append("text ").Append(PathOf(text.transform)).Append(": ").Append(text.text.Replace("\n", "\\n")).Append('\n');
+			foreach (Button b in active.SelectMany(o => o.GetComponents<Button>()).Where(b => b.image != null && b.image.sprite != null && (b.image.sprite.name ?? "").StartsWith("switch_")))
+				sb.Append("switch ").Append(PathOf(b.transform)).Append(": ").Append(b.image.sprite.name.Substring("switch_".Length)).Append('\n');
 			foreach (Highlight h in active.SelectMany(o => o.GetComponents<Highlight>()))
 				sb.Append(string.Format(CultureInfo.InvariantCulture, "highlight at ({0:F2}, {1:F2})\n", h.transform.position.x, h.transform.position.y));
 			foreach (Card card in Cards())

@@ -200,7 +200,9 @@ namespace Player
 			Kit.Label("TitleText", dialog, 0, 680, "title_themes");
 			Kit.Button("CloseButton", dialog, 440, 680, 100, 100, level, "HideThemePanel");
 			Kit.Button("StoreButton", dialog, 0, -640, 500, 110, level, "OnMenuStoreClick", "title_store");
+			// Thumbnails and lock masks sit on the middle line of a content anchored at its top left.
 			GameObject item = Kit.PrefabUI("ThemeButton", 144, 218, typeof(CanvasRenderer), typeof(Image), typeof(Button), typeof(ButtonTransition)).gameObject;
+			item.transform.localPosition = new Vector3(0, -130.5f);
 
 			ScrollRect scroll;
 			GameObject highlight, left, right;
@@ -258,10 +260,10 @@ namespace Player
 			scroll = row.gameObject.AddComponent<ScrollRect>();
 			scroll.vertical = false;
 			scroll.viewport = Kit.UI("Viewport", row, 0, -20, 840, 261);
-			scroll.content = Kit.UI("Content", scroll.viewport, -420, 0, 0, 261);
-			scroll.content.pivot = new Vector2(0, 0.5f);
+			scroll.content = Kit.UI("Content", scroll.viewport, -420, 130.5f, 0, 261);
+			scroll.content.pivot = new Vector2(0, 1);
 			scroll.onValueChanged.AddPersistentListener(panel, "OnScrollValueChanged");
-			highlight = Kit.Image("Highlight", scroll.content, 87, 0, 160, 240).gameObject;
+			highlight = Kit.Image("Highlight", scroll.content, 87, -130.5f, 160, 240).gameObject;
 			left = Kit.Image("LeftArrow", row, -455, -20, 40, 100).gameObject;
 			right = Kit.Image("RightArrow", row, 455, -20, 40, 100).gameObject;
 			return panel;

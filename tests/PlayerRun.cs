@@ -105,6 +105,25 @@ static class SavedGames
 	}
 
 	/// <summary>
+	/// The four kings to twos face up in alternating runs, three aces home and the ace of spades on the
+	/// waste: one tap from everything face up.
+	/// </summary>
+	public static GameState AllFaceUp(GameMode mode)
+	{
+		CardSuit[][] pairs = { new[] { CardSuit.Spade, CardSuit.Heart }, new[] { CardSuit.Heart, CardSuit.Spade },
+			new[] { CardSuit.Club, CardSuit.Diamond }, new[] { CardSuit.Diamond, CardSuit.Club } };
+		var tableau = Enumerable.Range(0, 7).Select(i => new List<Card>()).ToArray();
+		for (int i = 0; i < 4; i++)
+			for (int v = 13; v >= 2; v--) tableau[i].Add(new Card(pairs[i][(13 - v) % 2], v, true));
+		var foundations = new[] { null, CardSuit.Diamond, CardSuit.Club, (CardSuit?)CardSuit.Heart }
+			.Select(suit => suit == null ? new Stack<Card>() : new Stack<Card>(new[] { new Card(suit.Value, 1, true) })).ToArray();
+		GameState state = Board(tableau, foundations, mode);
+		state.wasteCards.Add(new Card(CardSuit.Spade, 1, true));
+		state.cards.AddRange(state.wasteCards);
+		return state;
+	}
+
+	/// <summary>
 	/// Saves the state into a data folder through GameState.SaveGameState; callers sit in the "engine"
 	/// collection, as it points the data folder setting away for a moment.
 	/// </summary>
