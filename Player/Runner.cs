@@ -179,7 +179,7 @@ namespace Player
 		static bool IsPanel(GameObject go)
 		{
 			string n = go.name.Replace("(Clone)", "");
-			return n.EndsWith("Panel") || n.EndsWith("Dialog") || n.EndsWith("Dlg") || n.EndsWith("Menu");
+			return n.EndsWith("Panel") || n.EndsWith("Dialog") || n.EndsWith("Dlg") || n.EndsWith("Menu") || n.EndsWith("Box");
 		}
 
 		public static string Name(Card card)

@@ -44,7 +44,7 @@ namespace Player
 			level.gameModePanel = mode.gameObject;
 			level.gameModeText = Kit.Text("GameModeText", mode, 0, 0, "", 250, 70);
 			level.titlePanel = Kit.UI("Titles", canvas, 0, 300, 1080, 200).gameObject;
-			level.rewardBoxTransform = Kit.UI("RewardBox", canvas, 0, 0, 1080, 1920);
+			level.rewardBoxTransform = Kit.UI("RewardBoxes", canvas, 0, 0, 1080, 1920);
 			level.floatingHowToPlayTransfrom = Kit.UI("FloatingHowToPlay", canvas, -440, -700, 500, 100);
 
 			Button video = Kit.Button("FloatingVideoButton", canvas, -415, -620, 150, 150, level, "OnFloatingVideoButtonClick");
