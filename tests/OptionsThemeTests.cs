@@ -71,7 +71,8 @@ public class OptionsThemeTests
 		Assert.NotEmpty(fish);
 		Assert.All(fish, f => Assert.True(f.activeInHierarchy));
 		Vector3[] before = fish.Select(f => f.transform.position).ToArray();
-		runner.Wait(3);
+		// Each fish sets off after a random wait of up to 12 seconds.
+		runner.Wait(13);
 		Assert.Contains(fish, f => f.transform.position != before[fish.IndexOf(f)]);
 		Assert.Equal(0, Engine.ExceptionCount);
 	}

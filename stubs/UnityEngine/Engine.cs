@@ -59,7 +59,7 @@ namespace UnityEngine
 			objects.Clear(); coroutines.Clear(); toDestroy.Clear(); pendingAwake.Clear(); operations.Clear();
 			SceneManagement.SceneManager.Reset(); PlayerPrefs.Reload();
 			suspended = 0; mouseTarget = null; ExceptionCount = 0;
-			Time.Reset(); Input.Reset();
+			Time.Reset(); Input.Reset(); Random.Reset();
 			if (Resetting != null) Resetting();
 		}
 

@@ -125,6 +125,8 @@ namespace UnityEngine
 			return int.TryParse(s, out seed) ? new System.Random(seed) : new System.Random();
 		}
 		public static void InitState(int seed) { rng = new System.Random(seed); }
+		/// <summary>Starts the sequence again from the setting, as a new start of the program does.</summary>
+		internal static void Reset() { rng = Create(); }
 		/// <summary>Integer form: max is exclusive, as in Unity.</summary>
 		public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
 		/// <summary>Float form: max is inclusive, as in Unity.</summary>
