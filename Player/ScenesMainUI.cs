@@ -385,9 +385,11 @@ namespace Player
 			Kit.Button("CloseButton", teaching, 0, -640, 400, 110, level, "HideHowToPlayPanel", "close");
 			level.teachingPanelPrefab = teaching.gameObject;
 
+			// The pivot that LevelController.HitFloatingHowToPlayButton takes: a fifth in from the left, at the bottom.
 			Button tip = Kit.Button("HowToPlayTip", Kit.Prefabs, 0, 0, 500, 100);
+			((RectTransform)tip.transform).pivot = new Vector2(0.2f, 0);
 			tip.gameObject.AddComponent<CanvasGroup>();
-			Kit.Text("Text", tip.transform, 0, 0, "", 500, 100);
+			Kit.Text("Text", tip.transform, 150, 50, "", 500, 100);
 			level.floatingHowToPlayPrefab = tip.gameObject;
 
 			level.adBoxPrefab = RewardBox("AdBox", false);

@@ -7,6 +7,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
@@ -170,9 +171,9 @@ public class Daily : MonoBehaviour
         if (selectedDate == DateTime.MinValue)
             return;
 
-        // The request names the date as yyyy-MMM-dd, with an abbreviated month name, unlike the
-        // yyyy-MM-dd keys of DailyRecord.
-        string dateString = selectedDate.ToString("yyyy-MMM-dd");
+        // The request names the date as yyyy-MMM-dd, with an abbreviated English month name whatever the
+        // device's language, unlike the yyyy-MM-dd keys of DailyRecord.
+        string dateString = selectedDate.ToString("yyyy-MMM-dd", CultureInfo.InvariantCulture);
         ChallengeInfo info = new ChallengeInfo();
         info.dateTime = selectedDate;
 

@@ -518,6 +518,8 @@ public class LevelController : MonoBehaviour
             {
                 isfloatingHowToPlayShowing = false;
                 AnalyticsHelper.ReportPDEvent("ui_bar", "how_to_play", string.Empty);
+                SetIsShowingDialog(true);
+                MaskFadeIn();
                 ShowHowToPlayPanel();
                 floatingHowToplay.GetComponent<CanvasGroup>().DOFade(0, 0.5f).OnComplete(() =>
                 {
@@ -1559,6 +1561,7 @@ public class LevelController : MonoBehaviour
         if (scoreTypeChanged)
         {
             HideOptions();
+            GameSession.currentSession.RestartAtMoves(moves);
             AnalyticsHelper.ReportPDEvent("play_give_up", GetAnalyticsPlayDealName(), string.Empty);
             if (GameOptions.options.IsVegasScore())
             {
@@ -1568,7 +1571,6 @@ public class LevelController : MonoBehaviour
             {
                 RestartGame(GameMode.Winning, false, "OptionChanged");
             }
-            GameSession.currentSession.RestartAtMoves(moves);
         }
     }
 

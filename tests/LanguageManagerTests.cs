@@ -1,26 +1,53 @@
+using System.Globalization;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
 using UnityEngine;
 using Xunit;
 
+/// <summary>LanguageManager's rules: the file of the system language, a missing key, line breaks, placeholders.</summary>
 [Collection("engine")]
 public class LanguageManagerTests
 {
-	[Fact]
-	public void GetReadsEnglishTextsAndFallsBackToTheKey()
+	static LanguageManager Texts(string culture)
 	{
-		SystemLanguage before = Application.systemLanguage;
+		CultureInfo before = CultureInfo.CurrentUICulture;
 		try
 		{
-			// A language without its own file gets English.
-			Application.systemLanguage = SystemLanguage.Chinese;
-			LanguageManager texts = ScriptableObject.CreateInstance<LanguageManager>();
-			Assert.Equal("New Deal", texts.Get("dlg_new_deal"));
-			Assert.Equal("no_such_text", texts.Get("no_such_text"));
-			Assert.Equal("Time: 2:05", string.Format(texts.Get("board_time"), 2, 5));
-			Assert.StartsWith("Build four foundations, one for each suit, from Ace up to King.\n\nOn the tableau", texts.Get("how_to_play_text"));
+			CultureInfo.CurrentUICulture = new CultureInfo(culture);
+			return ScriptableObject.CreateInstance<LanguageManager>();
 		}
-		finally
+		finally { CultureInfo.CurrentUICulture = before; }
+	}
+
+	[Fact]
+	public void AMissingKeyAnswersTheKeyLineBreaksAreMadeAndPlaceholdersFilled()
+	{
+		LanguageManager texts = Texts("en-US");
+		Assert.Equal("no_such_text", texts.Get("no_such_text"));
+		string howToPlay = texts.Get("how_to_play_text");
+		Assert.Contains("\n", howToPlay);
+		Assert.DoesNotContain("\\n", howToPlay);
+		Assert.Contains("2:05", string.Format(texts.Get("board_time"), 2, 5));
+	}
+
+	[Fact]
+	public void EachSystemLanguageGetsItsOwnTextsForEveryKeyAndAnyOtherGetsEnglish()
+	{
+		LanguageManager english = Texts("en-US");
+		Assert.Equal(english.Get("dlg_new_deal"), Texts("zh-CN").Get("dlg_new_deal"));
+		var keys = XDocument.Parse(((TextAsset)Resources.Load("Languages/en")).text).Root.Elements().Select(e => e.Name.LocalName).ToList();
+		var placeholder = new Regex(@"\{\d[^}]*\}|\n");
+		foreach (string culture in new[] { "fr-FR", "de-DE", "pt-BR", "es-ES", "vi-VN" })
 		{
-			Application.systemLanguage = before;
+			LanguageManager texts = Texts(culture);
+			Assert.NotEqual(english.Get("dlg_new_deal"), texts.Get("dlg_new_deal"));
+			foreach (string key in keys)
+			{
+				Assert.NotEqual(key, texts.Get(key));
+				Assert.Equal(placeholder.Matches(english.Get(key)).Select(m => m.Value).OrderBy(v => v),
+					placeholder.Matches(texts.Get(key)).Select(m => m.Value).OrderBy(v => v));
+			}
 		}
 	}
 }

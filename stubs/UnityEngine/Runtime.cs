@@ -3,6 +3,7 @@
 // Application, yield instructions and PlayerPrefs kept in a file in the data folder.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 
@@ -116,7 +117,22 @@ namespace UnityEngine
 			}
 		}
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-		public static SystemLanguage systemLanguage = SystemLanguage.English;
+		/// <summary>The machine's language (the current UI culture, which LANG sets), as a phone's follows its settings; English for any other.</summary>
+		public static SystemLanguage systemLanguage
+		{
+			get
+			{
+				switch (CultureInfo.CurrentUICulture.TwoLetterISOLanguageName)
+				{
+					case "fr": return SystemLanguage.French;
+					case "de": return SystemLanguage.German;
+					case "pt": return SystemLanguage.Portuguese;
+					case "es": return SystemLanguage.Spanish;
+					case "vi": return SystemLanguage.Vietnamese;
+					default: return SystemLanguage.English;
+				}
+			}
+		}
 		public static bool isPlaying { get { return true; } }
 		public static bool isQuitting { get; private set; }
 		public static string version = "1.0";
