@@ -2,7 +2,7 @@
 // runs the frames and takes a player's commands, one a line, from standard input or a file:
 //   tap X Y | drag X1 Y1 X2 Y2 | click PATH | key escape | wait SECONDS | pause | resume | screen
 // Settings (environment): GAME_DATA_DIR, GAME_SERVER_URL, GAME_RANDOM_SEED, GAME_AD_FILL, GAME_DEVICE_ID,
-// GAME_DAILY_PUSH.
+// GAME_DAILY_PUSH, GAME_CAMPAIGN, GAME_RESOURCES_DIR; the game's language follows LANG.
 using System;
 using System.IO;
 

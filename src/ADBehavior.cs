@@ -1,4 +1,3 @@
-
 public class ADBehavior
 {		
 	private ADBehaviorADDidClick clickCallback; 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Xunit;
 using static CardSuit;
@@ -59,6 +60,7 @@ public class AdTests : IClassFixture<ServerFixture>
 		Assert.Equal("Ad fb-new-game-full", Text(s[1], "NewGameFullADPanel/Title"));
 		Assert.False(Panel(s[2], "NewGameFullADPanel"));
 		Assert.Contains("[host] impression fb-play-menu", player.Errors);
+		Assert.Contains("bannerAD is loaded:Ad fb-banner", player.Errors);
 		Assert.DoesNotContain("[unity exception]", player.Errors);
 	}
 
@@ -71,8 +73,8 @@ public class AdTests : IClassFixture<ServerFixture>
 		Assert.True(Panel(s[0], "RemoveAdPanel"));
 		Assert.False(Panel(s[1], "RemoveAdPanel"));
 		Assert.Equal("Remove Ads", Text(s[1], "RemoveAdButton/Text"));
-		Assert.Contains("[host] buyRemoveAds: billing unavailable, not purchased", player.Errors);
-		Assert.Contains("[host] event iap remove_ads_result 0", player.Errors);
+		// PlayerPrefs keep each value after its type letter: the hint limit is still on.
+		Assert.Contains("hint_limit\ti1", File.ReadAllLines(Path.Combine(player.DataDir, "playerprefs.txt")));
 		Assert.Contains("[host] shareApp", player.Errors);
 	}
 

@@ -57,9 +57,15 @@ public class MenuTests
 		var player = new PlayerRun();
 		// The tutorial is for devices whose id ends in an odd digit.
 		player.Settings["GAME_DEVICE_ID"] = "device-0003";
-		var s = PlayerRun.Screens(player.Run("wait 3", "screen", "click HowToPlayTip(Clone)", "wait 1", "screen"));
+		// The tip's middle, then the stock behind the open panel, then Escape.
+		var s = PlayerRun.Screens(player.Run("wait 3", "screen", "tap 250 310", "wait 1", "screen", Stock, "wait 1", "screen",
+			"key escape", "wait 1", "screen"));
 		Assert.NotNull(Text(s[0], "HowToPlayTip(Clone)/Text"));
 		Assert.True(Panel(s[1], "HowToPlayPanel(Clone)"));
+		Assert.True(Panel(s[1], "MaskPanel"));
+		Assert.Equal(s[1], s[2]);
+		Assert.False(Panel(s[3], "HowToPlayPanel(Clone)"));
+		Assert.NotEqual("Quit Game", Text(s[3], "TitleText"));
 		Assert.DoesNotContain("[unity exception]", player.Errors);
 	}
 }

@@ -1,4 +1,6 @@
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using Xunit;
 using static ScreenText;
@@ -18,16 +20,20 @@ public class OptionsThemeTests
 	{
 		var player = new PlayerRun();
 		string open = "click BottomBar/OptionsButton\nwait 1";
-		var s = PlayerRun.Screens(player.Run("wait 3", open, "screen",
+		// Eleven stock taps: switching the scoring then gives up a game of more than ten moves.
+		string elevenMoves = string.Join("\n", Enumerable.Repeat(Stock + "\nwait 0.5", 11));
+		var s = PlayerRun.Screens(player.Run("wait 3", elevenMoves, open, "screen",
 			"click OptionsPanel/SoundButton", "click OptionsPanel/MusicButton", "click OptionsPanel/AutoHintButton",
 			"click OptionsPanel/ScoreAnimButton", "click OptionsPanel/Draw3Button", "wait 1", "screen",
-			"click OptionsPanel/VegasButton", "wait 3", "click NewGameFullADPanel/CloseButton", "wait 1", "screen",
+			"click OptionsPanel/VegasButton", "wait 3", "click NewGameFullADPanel/CloseButton", "wait 1", "pause", "resume", "screen",
 			open, "click OptionsPanel/Draw3Button", "wait 1", "screen", "click Dialog/PositiveButton", "wait 3", "screen"));
 		var buttons = new[] { "Draw3Button", "VegasButton", "SoundButton", "MusicButton", "AutoHintButton", "ScoreAnimButton" };
 		Assert.Equal(new[] { "off", "off", "on", "on", "off", "on" }, buttons.Select(b => Switch(s[0], b)));
 		Assert.Equal(new[] { "on", "off", "off", "off", "on", "off" }, buttons.Select(b => Switch(s[1], b)));
 		Assert.Equal("Vegas", Text(s[2], "GameModeText"));
 		Assert.Equal("Moves: 0", Text(s[2], "MovesText"));
+		using (var saved = File.OpenRead(Path.Combine(player.DataDir, "ses.dat")))
+			Assert.Equal(1, ((GameSession)new BinaryFormatter().Deserialize(saved)).giveupCount);
 		Assert.Contains("Vegas", Text(s[3], "MessageText"));
 		Assert.False(Panel(s[4], "OptionsPanel"));
 

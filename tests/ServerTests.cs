@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -35,22 +36,30 @@ public class ServerTests : IClassFixture<ServerFixture>
 		return "tap " + (540 + (cell % 7 - 3) * 133) + " " + (1350 - cell / 7 * 98);
 	}
 
-	[Fact]
-	public void DailyChallengePlaysTheChosenDaysDeal()
+	string Deck(DateTime day)
 	{
-		DateTime earlier = DateTime.Now.AddMonths(-1);
-		string date = new DateTime(earlier.Year, earlier.Month, 1).ToString("yyyy-MMM-dd", System.Globalization.CultureInfo.InvariantCulture);
+		string date = day.ToString("yyyy-MMM-dd", CultureInfo.InvariantCulture);
 		int status; string type;
 		string reply = Encoding.UTF8.GetString(server.Handle("GET", "/play/challenge?date=" + date, out status, out type));
-		var deal = Card.GetCardsFromDeck(UnityEngine.JsonUtility.FromJson<ChallengeModel>(reply).data.deck);
+		return UnityEngine.JsonUtility.FromJson<ChallengeModel>(reply).data.deck;
+	}
+
+	[Fact]
+	public void DailyChallengePlaysTheChosenDaysDealOnAFrenchPhone()
+	{
+		DateTime earlier = DateTime.Now.AddMonths(-1), first = new DateTime(earlier.Year, earlier.Month, 1);
+		// Three days in a row: three deals, not one with its suits swapped.
+		Assert.Equal(3, Enumerable.Range(0, 3).Select(d => new string(Deck(first.AddDays(d)).Where((c, i) => i % 2 == 0).ToArray())).Distinct().Count());
+		var deal = Card.GetCardsFromDeck(Deck(first));
 		var tops = new[] { 0, 7, 13, 18, 22, 25, 27 }.Select(i => global::Player.Runner.Name(deal[i]));
 
 		var player = Player();
+		player.Settings["LANG"] = "fr_FR.UTF-8";
 		var s = PlayerRun.Screens(player.Run("wait 3", "click BottomBar/PlayButton", "wait 1", "click MenuDialog/DailyButton", "wait 3", "screen",
 			"click DailyPanel/PrevButton", "wait 1", TapFirstDay(earlier), "wait 1", "click DailyPanel/PlayButton", "wait 3", "screen"));
 		Assert.True(Panel(s[0], "DailyPanel"));
-		Assert.Equal(DateTime.Now.ToString("MMMM"), Text(s[0], "MonthText"));
-		Assert.Equal("Daily Challenge", Text(s[1], "GameModeText"));
+		Assert.Equal(DateTime.Now.ToString("MMMM", new CultureInfo("fr-FR")), Text(s[0], "MonthText"));
+		Assert.Equal("Défi du jour", Text(s[1], "GameModeText"));
 		Assert.Equal(tops, Faces(s[1]));
 		Assert.False(Panel(s[1], "DailyPanel"));
 		Assert.DoesNotContain("[unity exception]", player.Errors);

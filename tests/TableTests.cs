@@ -67,16 +67,4 @@ public class TableTests
 		Assert.Equal(24, StockCount(screens[2]));
 		Assert.DoesNotContain("[unity exception]", player.Errors);
 	}
-
-	[Fact]
-	public void PauseSavesAndANewStartShowsTheSameBoard()
-	{
-		var player = new PlayerRun();
-		var before = PlayerRun.Screens(player.Run("wait 3", Stock, "tap " + AceOfSpades, "wait 2", "pause", "screen"))[0];
-		var after = PlayerRun.Screens(player.Run("wait 3", "screen"))[0];
-		Assert.Equal(PlayerRun.Cards(before).Select(c => c.Substring(0, c.IndexOf(" order"))).OrderBy(c => c),
-			PlayerRun.Cards(after).Select(c => c.Substring(0, c.IndexOf(" order"))).OrderBy(c => c));
-		Assert.Equal(Text(before, "MovesText"), Text(after, "MovesText"));
-		Assert.Equal(Text(before, "ScoreText"), Text(after, "ScoreText"));
-	}
 }

@@ -27,14 +27,12 @@ namespace Server
 
 	public static class Content
 	{
-		// Card.FIRST_DECK: value char then suit digit (1 spade, 2 diamond, 3 club, 4 heart).
-		public const string FIRST_DECK = "41K39493J48364313223K4913421Q1K14492116181T1T222J1Q251J224T372426313K28212Q3147374T443625352J3Q433718454";
-
-		// The rules see only colour and suit, so these swaps keep the deal winnable.
+		// Three winnable deals (draw one), checked by a solver. Encoded as Card.FIRST_DECK: value
+		// char then suit digit (1 spade, 2 diamond, 3 club, 4 heart).
 		public static readonly string[] Deals = {
-			FIRST_DECK,
-			SwapSuits(FIRST_DECK, "1324", "3142"),	// spade<->club, diamond<->heart
-			SwapSuits(FIRST_DECK, "1234", "2143"),	// the two colours swapped
+			"52823123T4323391Q354T38351Q26244J36473933443K112K2946353J1711114Q16124T2134181K4722221Q48474J2T14292J4K3",
+			"32T274K36184K163T3J1227253Q2T1J49391315143K4T44294Q32314735254341112826224Q1J38141Q433134471J2K283649221",
+			"52917242815332K1K2T421248293547331438394846171233411T1T2J312Q3J2Q2Q49233K3T3K474J444Q113641463J122625141",
 		};
 
 		public static readonly ThemeDefinition[] Themes = {
@@ -56,20 +54,6 @@ namespace Server
 		public const int BG_WIDTH = 1080, BG_HEIGHT = 1920;
 		public const int FLAG_WIDTH = 540, FLAG_HEIGHT = 960;
 		public const int THUMB_WIDTH = 270, THUMB_HEIGHT = 480;
-
-		static string SwapSuits(string deck, string from, string to)
-		{
-			char[] r = deck.ToCharArray();
-			for (int i = 1; i < r.Length; i += 2)
-			{
-				int k = from.IndexOf(r[i]);
-				if (k >= 0)
-				{
-					r[i] = to[k];
-				}
-			}
-			return new string(r);
-		}
 
 		public static string ThumbnailPath(string themeId)
 		{
