@@ -60,8 +60,6 @@ namespace UnityEngine
 		}
 		public static T Load<T>(string path) where T : Object { return Load(path) as T; }
 		public static ResourceRequest LoadAsync<T>(string path) where T : Object { return new ResourceRequest(Load<T>(path)); }
-		public static ResourceRequest LoadAsync(string path) { return new ResourceRequest(Load(path)); }
-		public static void UnloadUnusedAssets() { }
 	}
 
 	public static class JsonUtility
@@ -115,54 +113,19 @@ namespace UnityEngine
 			}
 			return o;
 		}
-		public static string ToJson(object obj)
-		{
-			var sb = new StringBuilder();
-			Write(sb, obj);
-			return sb.ToString();
-		}
-		static void Write(StringBuilder sb, object v)
-		{
-			if (v == null) sb.Append("null");
-			else if (v is string) sb.Append(JsonSerializer.Serialize((string)v));
-			else if (v is bool) sb.Append((bool)v ? "true" : "false");
-			else if (v is Enum) sb.Append(Convert.ToInt64(v));
-			else if (v.GetType().IsPrimitive) sb.Append(Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture));
-			else if (v is IList)
-			{
-				sb.Append('[');
-				int i = 0;
-				foreach (object x in (IList)v) { if (i++ > 0) sb.Append(','); Write(sb, x); }
-				sb.Append(']');
-			}
-			else
-			{
-				sb.Append('{');
-				int i = 0;
-				foreach (FieldInfo f in Fields(v.GetType()))
-				{
-					if (i++ > 0) sb.Append(',');
-					sb.Append('"').Append(f.Name).Append("\":");
-					Write(sb, f.GetValue(v));
-				}
-				sb.Append('}');
-			}
-		}
 	}
 
 	/// <summary>A real HTTP GET. Hosts in HostMap are sent to the address mapped to them; one mapped to null fails as with no network.</summary>
-	public class WWW : CustomYieldInstruction, IDisposable
+	public class WWW : CustomYieldInstruction
 	{
 		public static readonly Dictionary<string, string> HostMap = new Dictionary<string, string>();
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
 		readonly Task<HttpResponseMessage> request;
 		byte[] body;
 		string failure;
-		public readonly string url;
 
 		public WWW(string url)
 		{
-			this.url = url;
 			string target = url;
 			foreach (var pair in HostMap)
 				if (url.StartsWith(pair.Key, StringComparison.OrdinalIgnoreCase))
@@ -209,16 +172,10 @@ namespace UnityEngine
 				return tex;
 			}
 		}
-		public void Dispose() { }
-	}
-
-	public class AndroidJavaObject : IDisposable
-	{
-		public void Dispose() { }
 	}
 
 	/// <summary>Calls the public static methods of the C# class that has the Java class's full name (the host stand-in).</summary>
-	public class AndroidJavaClass : AndroidJavaObject
+	public class AndroidJavaClass
 	{
 		readonly Type type;
 		public AndroidJavaClass(string className)
@@ -236,6 +193,5 @@ namespace UnityEngine
 		}
 		public void CallStatic(string method, params object[] args) { Call(method, args); }
 		public T CallStatic<T>(string method, params object[] args) { return (T)Call(method, args); }
-		public T GetStatic<T>(string field) { return (T)type.GetField(field).GetValue(null); }
 	}
 }

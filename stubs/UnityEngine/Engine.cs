@@ -18,7 +18,6 @@ namespace UnityEngine
 		internal float resumeAt;
 		internal bool finished;
 		internal string methodName;
-		internal bool Holds(IEnumerator e) { return stack.Contains(e); }
 	}
 
 	public static class Engine
@@ -177,7 +176,6 @@ namespace UnityEngine
 			object w = c.waitingOn;
 			if (w == null) return false;
 			if (w is WaitForSeconds) return Time.time < c.resumeAt;
-			if (w is WaitForSecondsRealtime) return Time.time < c.resumeAt;
 			if (w is CustomYieldInstruction) return ((CustomYieldInstruction)w).keepWaiting;
 			if (w is Coroutine) return !((Coroutine)w).finished;
 			if (w is AsyncOperation) return !((AsyncOperation)w).isDone;
@@ -198,7 +196,6 @@ namespace UnityEngine
 				if (y is IEnumerator) { c.stack.Push((IEnumerator)y); continue; }
 				c.waitingOn = y;
 				if (y is WaitForSeconds) c.resumeAt = Time.time + ((WaitForSeconds)y).seconds;
-				if (y is WaitForSecondsRealtime) c.resumeAt = Time.time + ((WaitForSecondsRealtime)y).seconds;
 				return;
 			}
 		}

@@ -9,13 +9,11 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None }
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
 	[AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class HeaderAttribute : Attribute { public HeaderAttribute(string h) { } }
-	[AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float a, float b) { } }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public class RequireComponent : Attribute
 	{
@@ -27,7 +25,6 @@ namespace UnityEngine
 	{
 		string objectName;
 		internal bool destroyed;
-		public HideFlags hideFlags;
 
 		public virtual string name { get { return objectName; } set { objectName = value; } }
 
@@ -42,7 +39,6 @@ namespace UnityEngine
 		public override bool Equals(object o) { return o is Object ? this == (Object)o : (o == null && this == null); }
 		public override int GetHashCode() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
-		public int GetInstanceID() { return GetHashCode(); }
 
 		public static void Destroy(Object obj) { Destroy(obj, 0); }
 		public static void Destroy(Object obj, float t)
@@ -52,23 +48,14 @@ namespace UnityEngine
 		}
 		public static void DestroyImmediate(Object obj) { if (obj != null) Engine.DestroyNow(obj); }
 		[Obsolete] public static void DestroyObject(Object obj) { Destroy(obj); }
-		[Obsolete] public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
 		public static void DontDestroyOnLoad(Object obj)
 		{
 			GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
 			if (go != null) go.transform.root.gameObject.ownScene = SceneManagement.Scene.DontDestroy;
 		}
 
-		public static T FindObjectOfType<T>() where T : Object
-		{
-			foreach (GameObject go in Engine.AllObjects())
-				if (go.activeInHierarchy) { T c = go.GetComponent<T>(); if (c != null) return c; }
-			return null;
-		}
-
 		public static Object Instantiate(Object original) { return Engine.Clone(original, null, false); }
 		public static Object Instantiate(Object original, Transform parent) { return Engine.Clone(original, parent, false); }
-		public static Object Instantiate(Object original, Transform parent, bool worldPositionStays) { return Engine.Clone(original, parent, worldPositionStays); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
 			Object o = Engine.Clone(original, null, false);
@@ -76,18 +63,9 @@ namespace UnityEngine
 			t.position = position; t.rotation = rotation;
 			return o;
 		}
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-		{
-			Object o = Engine.Clone(original, parent, false);
-			Transform t = o is GameObject ? ((GameObject)o).transform : ((Component)o).transform;
-			t.position = position; t.rotation = rotation;
-			return o;
-		}
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
-		public static T Instantiate<T>(T original, Transform parent, bool stays) where T : Object { return (T)Instantiate((Object)original, parent, stays); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
 	}
 
 	public sealed class GameObject : Object
@@ -98,7 +76,6 @@ namespace UnityEngine
 		public string tag = "Untagged";
 		public int layer;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name, params Type[] types)
 		{
 			this.name = name;
@@ -114,7 +91,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return (Transform)components[0]; } }
-		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return activeSelfFlag; } }
 		public bool activeInHierarchy { get { return !destroyed && activeSelfFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
 		public SceneManagement.Scene scene { get { return transform.root.gameObject.ownScene; } }
@@ -150,7 +126,6 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type) { return components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed); }
 		public T GetComponent<T>() { return (T)(object)components.FirstOrDefault(c => c is T && !c.destroyed); }
-		public Component GetComponent(string type) { return components.FirstOrDefault(c => c.GetType().Name == type && !c.destroyed); }
 		public T[] GetComponents<T>() { return components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return transform.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return transform.GetComponentsInChildren<T>(includeInactive); }
@@ -169,12 +144,6 @@ namespace UnityEngine
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver on " + name);
 		}
-		public void BroadcastMessage(string methodName, object value = null)
-		{
-			SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-			foreach (Transform child in transform.children.ToArray()) child.gameObject.BroadcastMessage(methodName, value);
-		}
-		public bool CompareTag(string t) { return tag == t; }
 
 		public static GameObject Find(string path)
 		{
@@ -188,10 +157,6 @@ namespace UnityEngine
 		{
 			return Engine.AllObjects().FirstOrDefault(go => go.tag == tag && go.activeInHierarchy);
 		}
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return Engine.AllObjects().Where(go => go.tag == tag && go.activeInHierarchy).ToArray();
-		}
 	}
 
 	public class Component : Object
@@ -200,19 +165,10 @@ namespace UnityEngine
 		public GameObject gameObject { get { return owner; } internal set { owner = value; } }
 		public Transform transform { get { return owner.transform; } }
 		public override string name { get { return owner.name; } set { owner.name = value; } }
-		public string tag { get { return owner.tag; } set { owner.tag = value; } }
-		public bool CompareTag(string t) { return owner.tag == t; }
-		public Component GetComponent(Type type) { return owner.GetComponent(type); }
 		public T GetComponent<T>() { return owner.GetComponent<T>(); }
-		public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive = false) { return owner.GetComponentInChildren<T>(includeInactive); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return owner.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
 		public void SendMessage(string methodName) { owner.SendMessage(methodName); }
 		public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { owner.SendMessage(methodName, value, options); }
-		public void SendMessage(string methodName, SendMessageOptions options) { owner.SendMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object value = null) { owner.BroadcastMessage(methodName, value); }
 	}
 
 	public class Behaviour : Component
@@ -245,7 +201,6 @@ namespace UnityEngine
 			}
 			return Engine.StartCoroutine(this, routine);
 		}
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
 		public Coroutine StartCoroutine(string methodName, object value)
 		{
 			MethodInfo m = Engine.FindMethod(GetType(), methodName, value, false);
@@ -255,10 +210,7 @@ namespace UnityEngine
 			if (c != null) c.methodName = methodName;
 			return c;
 		}
-		public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, c => c == routine); }
-		public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => c.Holds(routine)); }
 		public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, c => c.methodName == methodName); }
-		public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
 
 		public static void print(object message) { Debug.Log(message); }
 	}

@@ -25,27 +25,22 @@ namespace UnityEngine
 			height = (bytes[20] << 24) | (bytes[21] << 16) | (bytes[22] << 8) | bytes[23];
 			return true;
 		}
-		public bool LoadImage(byte[] bytes, bool markNonReadable) { return LoadImage(bytes); }
 		public byte[] EncodeToPNG() { return data ?? new byte[0]; }
-		public void Apply() { }
 	}
 
 	public class Sprite : Object
 	{
-		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
 		public float pixelsPerUnit { get; private set; }
 		public Vector2 size { get { return new Vector2(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit); } }
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100, uint extrude = 0, SpriteMeshType meshType = SpriteMeshType.Tight)
 		{
-			return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture == null ? "sprite" : texture.name };
+			return new Sprite { rect = rect, pixelsPerUnit = pixelsPerUnit, name = texture == null ? "sprite" : texture.name };
 		}
 	}
 
 	public class Renderer : Component
 	{
-		public bool enabled = true;
 		public int sortingOrder;
 		public string sortingLayerName = "Default";
 	}
@@ -55,38 +50,28 @@ namespace UnityEngine
 		Vector2 drawSize;
 		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX, flipY;
 		public Vector2 size { get { return drawSize == Vector2.zero && sprite != null ? sprite.size : drawSize; } set { drawSize = value; } }
 	}
 
 	public class AudioClip : Object
 	{
-		public float length = 1;
 	}
 
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public bool loop, mute, playOnAwake;
-		public float volume = 1;
-		/// <summary>How many times it has been played.</summary>
-		public int playCount;
+		public bool loop;
 		public bool isPlaying { get; private set; }
-		public void Play() { playCount++; isPlaying = true; }
-		public void PlayOneShot(AudioClip c) { playCount++; }
-		public void PlayOneShot(AudioClip c, float volumeScale) { playCount++; }
+		public void Play() { isPlaying = true; }
+		public void PlayOneShot(AudioClip c) { }
 		public void Stop() { isPlaying = false; }
-		public void Pause() { isPlaying = false; }
 	}
 
 	public class ParticleSystem : Component
 	{
-		public int playCount;
 		public bool isPlaying { get; private set; }
-		public void Play() { playCount++; isPlaying = true; }
-		public void Play(bool withChildren) { Play(); }
+		public void Play() { isPlaying = true; }
 		public void Stop() { isPlaying = false; }
-		public void Clear() { }
 	}
 
 	public class Collider2D : Behaviour { }

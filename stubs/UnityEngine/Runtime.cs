@@ -13,15 +13,12 @@ namespace UnityEngine
 	{
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
-		public static float unscaledDeltaTime { get { return deltaTime; } }
-		public static float realtimeSinceStartup { get { return time; } }
 		public static int frameCount { get; private set; }
-		public static float timeScale = 1;
 		internal static void Advance(float dt) { deltaTime = dt; time += dt; frameCount++; }
 		internal static void Reset() { time = 0; deltaTime = 0; frameCount = 0; }
 	}
 
-	public enum KeyCode { None, Escape, Return, Space, Backspace }
+	public enum KeyCode { None, Escape }
 
 	public static class Input
 	{
@@ -29,13 +26,10 @@ namespace UnityEngine
 		static bool held, down, up;
 		static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
 		public static Vector3 mousePosition { get { return mouse; } }
-		public static int touchCount { get { return 0; } }
 		public static bool GetMouseButton(int button) { return button == 0 && held; }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && down; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && up; }
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-		public static bool GetKey(KeyCode key) { return keysDown.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return false; }
 
 		/// <summary>Moves the pointer to a screen pixel; pressed says whether the button is now held.</summary>
 		public static void SetMouse(Vector3 position, bool pressed)
@@ -55,14 +49,11 @@ namespace UnityEngine
 		public static int width = 1080;
 		public static int height = 1920;
 		public static float dpi = 420;
-		public static bool fullScreen = true;
 	}
 
 	public class Camera : Behaviour
 	{
 		public float orthographicSize = 9.6f;
-		public bool orthographic = true;
-		public Color backgroundColor;
 		public static Camera main
 		{
 			get
@@ -78,11 +69,6 @@ namespace UnityEngine
 			Vector3 c = transform.position;
 			return new Vector3(c.x + (p.x - Screen.width / 2f) / PixelsPerUnit, c.y + (p.y - Screen.height / 2f) / PixelsPerUnit, c.z + p.z);
 		}
-		public Vector3 WorldToScreenPoint(Vector3 w)
-		{
-			Vector3 c = transform.position;
-			return new Vector3((w.x - c.x) * PixelsPerUnit + Screen.width / 2f, (w.y - c.y) * PixelsPerUnit + Screen.height / 2f, w.z - c.z);
-		}
 	}
 
 	public static class Debug
@@ -97,11 +83,10 @@ namespace UnityEngine
 		public static void LogWarning(object message) { Write(" warning", message); }
 		public static void LogError(object message) { Write(" error", message); }
 		public static void LogException(Exception e) { Write(" exception", e); }
-		public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
 	}
 
-	public enum RuntimePlatform { Android, IPhonePlayer, LinuxPlayer, WindowsEditor }
-	public enum SystemLanguage { English, French, German, Portuguese, Spanish, Vietnamese, Chinese, Unknown }
+	public enum RuntimePlatform { Android }
+	public enum SystemLanguage { English, French, German, Portuguese, Spanish, Vietnamese }
 
 	public static class Application
 	{
@@ -133,12 +118,8 @@ namespace UnityEngine
 				}
 			}
 		}
-		public static bool isPlaying { get { return true; } }
 		public static bool isQuitting { get; private set; }
-		public static string version = "1.0";
-		public static int targetFrameRate = 60;
 		public static void Quit() { isQuitting = true; Debug.Log("Application.Quit"); }
-		public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
 	}
 
 	public class YieldInstruction { }
@@ -147,12 +128,6 @@ namespace UnityEngine
 		internal float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
-	public sealed class WaitForSecondsRealtime : YieldInstruction
-	{
-		internal float seconds;
-		public WaitForSecondsRealtime(float seconds) { this.seconds = seconds; }
-	}
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
 	public abstract class CustomYieldInstruction
 	{
 		public abstract bool keepWaiting { get; }
@@ -173,16 +148,12 @@ namespace UnityEngine
 	{
 		internal int doneFrame;
 		internal Action onDone;
-		public bool allowSceneActivation = true;
 		public bool isDone { get { Finish(); return Time.frameCount >= doneFrame; } }
-		public float progress { get { return isDone ? 1 : 0; } }
-		public event Action<AsyncOperation> completed;
 		internal AsyncOperation(Action onDone) { doneFrame = Time.frameCount + 1; this.onDone = onDone; }
 		internal void Finish()
 		{
 			if (Time.frameCount < doneFrame || onDone == null) return;
 			Action a = onDone; onDone = null; a();
-			if (completed != null) completed(this);
 		}
 	}
 
@@ -216,20 +187,12 @@ namespace UnityEngine
 		}
 		static void Set(string key, string value) { Values[key] = value; Save(); }
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 		public static void SetInt(string key, int value) { Set(key, "i" + value); }
-		public static void SetFloat(string key, float value) { Set(key, "f" + value.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
 		public static void SetString(string key, string value) { Set(key, "s" + value); }
 		public static int GetInt(string key, int defaultValue = 0)
 		{
 			string v; int i;
 			return Values.TryGetValue(key, out v) && v.StartsWith("i") && int.TryParse(v.Substring(1), out i) ? i : defaultValue;
-		}
-		public static float GetFloat(string key, float defaultValue = 0)
-		{
-			string v; float f;
-			return Values.TryGetValue(key, out v) && v.StartsWith("f") && float.TryParse(v.Substring(1), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out f) ? f : defaultValue;
 		}
 		public static string GetString(string key, string defaultValue = "")
 		{

@@ -11,8 +11,6 @@ namespace UnityEngine.SceneManagement
 	public struct Scene
 	{
 		public string name { get; internal set; }
-		public bool isLoaded { get { return name != null && SceneManager.loaded.Contains(name); } }
-		public bool IsValid() { return name != null; }
 		public GameObject[] GetRootGameObjects()
 		{
 			string n = name;
@@ -43,7 +41,6 @@ namespace UnityEngine.SceneManagement
 			finally { building = previous; Engine.Resume(); }
 		}
 
-		public static Scene GetActiveScene() { return new Scene { name = loaded.FirstOrDefault() }; }
 		/// <summary>Matches names without regard to case.</summary>
 		public static Scene GetSceneByName(string name)
 		{

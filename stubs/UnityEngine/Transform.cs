@@ -25,7 +25,6 @@ namespace UnityEngine
 
 		public Transform parent { get { return parentTransform; } set { SetParent(value, true); } }
 		public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
-		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 
@@ -49,7 +48,6 @@ namespace UnityEngine
 			get { return parentTransform == null ? localEulerAngles : parentTransform.eulerAngles + localEulerAngles; }
 			set { localEulerAngles = parentTransform == null ? value : value - parentTransform.eulerAngles; }
 		}
-		public Quaternion localRotation { get { return Quaternion.Euler(localEulerAngles); } set { localEulerAngles = value.eulerAngles; } }
 		public Quaternion rotation { get { return Quaternion.Euler(eulerAngles); } set { eulerAngles = value.eulerAngles; } }
 		public void Rotate(Vector3 euler) { localEulerAngles += euler; }
 		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
@@ -73,7 +71,6 @@ namespace UnityEngine
 			if (wasActive != nowActive) Engine.ActivationChanged(gameObject, nowActive);
 		}
 
-		public int GetSiblingIndex() { return parentTransform == null ? 0 : parentTransform.children.IndexOf(this); }
 		public void SetSiblingIndex(int index)
 		{
 			if (parentTransform == null) return;
@@ -94,8 +91,6 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		public Transform FindChild(string path) { return Find(path); }
-		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentTransform) if (t == p) return true; return false; }
 
 		public static string PathOf(Transform t) { return t.parentTransform == null ? t.name : PathOf(t.parentTransform) + "/" + t.name; }
 
@@ -105,8 +100,8 @@ namespace UnityEngine
 			foreach (Transform c in children.ToList())
 				foreach (Transform d in c.SelfAndDescendants()) yield return d;
 		}
-		public new T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
-		public new T[] GetComponentsInChildren<T>(bool includeInactive = false)
+		public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
 			return SelfAndDescendants().Where(t => includeInactive || t.gameObject.activeInHierarchy)
 				.SelectMany(t => t.gameObject.GetComponents<T>()).ToArray();
@@ -125,18 +120,10 @@ namespace UnityEngine
 	public class RectTransform : Transform
 	{
 		public enum Edge { Left, Right, Top, Bottom }
-		public enum Axis { Horizontal, Vertical }
 		public Vector2 sizeDelta = new Vector2(100, 100);
 		public Vector2 pivot = new Vector2(0.5f, 0.5f);
-		public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
-		public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
 
-		public Vector2 anchoredPosition { get { return localPosition; } set { localPosition = new Vector3(value.x, value.y, localPosition.z); } }
 		public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
-		public void SetSizeWithCurrentAnchors(Axis axis, float size)
-		{
-			if (axis == Axis.Horizontal) sizeDelta.x = size; else sizeDelta.y = size;
-		}
 		/// <summary>Places the rect at inset from the parent's edge with the given size along that axis.</summary>
 		public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
 		{

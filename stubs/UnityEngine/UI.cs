@@ -11,26 +11,19 @@ namespace UnityEngine
 	public class CanvasGroup : Behaviour
 	{
 		public float alpha = 1;
-		public bool interactable = true, blocksRaycasts = true;
 	}
 
 	public class CanvasRenderer : Component
 	{
-		float alpha = 1;
-		public void SetAlpha(float a) { alpha = a; }
-		public float GetAlpha() { return alpha; }
+		public void SetAlpha(float a) { }
 	}
 
-	public class Canvas : Behaviour
-	{
-		public int sortingOrder;
-	}
+	public class Canvas : Behaviour { }
 }
 
 namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
-	public delegate void UnityAction<T0>(T0 arg0);
 
 	/// <summary>
 	/// Persistent listeners (a target object and a method name, as a scene wires them) are copied with their
@@ -40,9 +33,6 @@ namespace UnityEngine.Events
 	{
 		internal List<KeyValuePair<Object, string>> persistent = new List<KeyValuePair<Object, string>>();
 		public void AddPersistentListener(Object target, string methodName) { persistent.Add(new KeyValuePair<Object, string>(target, methodName)); }
-		public int GetPersistentEventCount() { return persistent.Count; }
-		public string GetPersistentMethodName(int index) { return persistent[index].Value; }
-		public Object GetPersistentTarget(int index) { return persistent[index].Key; }
 		protected void InvokePersistent(object arg, bool withArg)
 		{
 			foreach (var p in persistent.ToList())
@@ -82,38 +72,15 @@ namespace UnityEngine.Events
 		}
 	}
 
-	public class UnityEvent<T0> : UnityEventBase
-	{
-		readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
-		public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
-		public void RemoveAllListeners() { listeners.Clear(); }
-		public void Invoke(T0 arg)
-		{
-			InvokePersistent(arg, true);
-			foreach (UnityAction<T0> a in listeners.ToList())
-			{
-				try { a(arg); } catch (Exception e) { Engine.LogException(e); }
-			}
-		}
-	}
+	public class UnityEvent<T0> : UnityEventBase { }
 }
 
 namespace UnityEngine.EventSystems
 {
-	public class BaseEventData
-	{
-		public GameObject selectedObject;
-	}
+	public class BaseEventData { }
 	public class PointerEventData : BaseEventData
 	{
 		public Vector2 position;
-		public GameObject pointerPress;
-		public PointerEventData(EventSystem system) { }
-	}
-	public class EventSystem : MonoBehaviour
-	{
-		public static EventSystem current;
 	}
 	public interface IEventSystemHandler { }
 	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
@@ -125,15 +92,10 @@ namespace UnityEngine.EventSystems
 
 	public class UIBehaviour : MonoBehaviour { }
 
-	/// <summary>Receives every pointer event; subclasses override the ones they need.</summary>
-	public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler, IPointerEnterHandler, IPointerExitHandler, IDeselectHandler
+	/// <summary>Receives pointer presses; subclasses override the handler.</summary>
+	public class EventTrigger : MonoBehaviour, IPointerDownHandler
 	{
 		public virtual void OnPointerDown(PointerEventData eventData) { }
-		public virtual void OnPointerUp(PointerEventData eventData) { }
-		public virtual void OnPointerClick(PointerEventData eventData) { }
-		public virtual void OnPointerEnter(PointerEventData eventData) { }
-		public virtual void OnPointerExit(PointerEventData eventData) { }
-		public virtual void OnDeselect(BaseEventData eventData) { }
 	}
 
 	/// <summary>
@@ -144,7 +106,7 @@ namespace UnityEngine.EventSystems
 	{
 		public static void Press(GameObject go)
 		{
-			var data = new PointerEventData(EventSystem.current) { pointerPress = go, selectedObject = go };
+			var data = new PointerEventData();
 			var rt = go.transform as RectTransform;
 			if (rt != null) data.position = rt.position;
 			foreach (var h in go.GetComponents<IPointerEnterHandler>()) Safe(() => h.OnPointerEnter(data));
@@ -169,11 +131,8 @@ namespace UnityEngine.UI
 	{
 		public Color color = Color.white;
 		public bool raycastTarget = true;
-		public CanvasRenderer canvasRenderer { get { return GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>(); } }
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
-		/// <summary>Sets the renderer's alpha at once; the fade itself is not drawn.</summary>
-		public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { canvasRenderer.SetAlpha(alpha); }
-		public void SetNativeSize() { }
+		public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { }
 	}
 	public class MaskableGraphic : Graphic { }
 
@@ -182,7 +141,6 @@ namespace UnityEngine.UI
 		public enum Type { Simple, Sliced, Tiled, Filled }
 		public Sprite sprite;
 		public Type type;
-		public bool preserveAspect;
 		public float fillAmount = 1;
 	}
 
@@ -194,7 +152,6 @@ namespace UnityEngine.UI
 	public class Text : MaskableGraphic
 	{
 		public string text = "";
-		public int fontSize = 14;
 	}
 
 	public class Selectable : UIBehaviour
@@ -221,15 +178,7 @@ namespace UnityEngine.UI
 		void ICloneState.AfterClone() { onValueChanged = (ScrollRectEvent)onValueChanged.CopyPersistent(); }
 		public RectTransform content;
 		public RectTransform viewport;
-		public bool horizontal = true, vertical = true;
+		public bool vertical = true;
 		public ScrollRectEvent onValueChanged = new ScrollRectEvent();
-		Vector2 position;
-		public Vector2 normalizedPosition
-		{
-			get { return position; }
-			set { position = value; onValueChanged.Invoke(value); }
-		}
-		public float horizontalNormalizedPosition { get { return position.x; } set { normalizedPosition = new Vector2(value, position.y); } }
-		public float verticalNormalizedPosition { get { return position.y; } set { normalizedPosition = new Vector2(position.x, value); } }
 	}
 }
