@@ -19,8 +19,6 @@ public class AutoCollectAnimation : MonoBehaviour {
 	
 	// Use this for initialization
 	void Start () {
-        // 自动吃爱心按钮开启动画
-        autoCollectButtonEnableAnimation();
         // Built only in Start, so a single 1.6 s blink cycle (alpha to 0.1, then back to 1) runs
         // for the object's lifetime rather than one per enable.
         Sequence seq = DOTween.Sequence();

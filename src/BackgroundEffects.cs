@@ -165,7 +165,7 @@ public class BackgroundEffects : MonoBehaviour
 
     private Vector3 GetFishPos(GameObject fish)
     {
-        return fishPosDic[fish];
+        return fishPosDic.ContainsKey(fish) ? fishPosDic[fish] : fish.transform.localPosition;
     }
 
     private IEnumerator FishEffects(GameObject fish)
@@ -193,7 +193,7 @@ public class BackgroundEffects : MonoBehaviour
                     Vector3 Nextpos = nextpos;
                     nextpos = GetGiftFishNextPos(fish);
                     fish.transform.localScale = new Vector3(fish.transform.localScale.x * -1, 1, 1);
-                    fish.transform.DOLocalMove(nextpos, GetGiftDeliveryTime(fish.transform.position, nextpos, waitTime/2f));
+                    fish.transform.DOLocalMove(nextpos, GetGiftDeliveryTime(fish.transform.localPosition, nextpos, waitTime/2f));
                     yield return new WaitWhile(() => isGiftFishShowing==true);
                     yield return new WaitForSeconds(1f);
                     giftFishIsMove = false;

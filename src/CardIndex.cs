@@ -33,7 +33,7 @@ public class CardAction
 
 	public CardAction(CardActionType type = CardActionType.UseStock, int popCount = 1)
 	{
-		this.type = CardActionType.UseStock;
+		this.type = type;
 		this.popCount = popCount;
 	}
 }

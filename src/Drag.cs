@@ -17,6 +17,7 @@ public class Drag : MonoBehaviour
             return;
 
         draggingMode = true;
+        transform.DOKill(true);
 
         originPosition = transform.position;
 

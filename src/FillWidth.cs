@@ -24,6 +24,6 @@ public class FillWidth : MonoBehaviour
             scaleRate = rateY / rateX;
         }
 
-        transform.localScale = new Vector3(transform.localScale.x * scaleRate, transform.localScale.y);
+        transform.localScale = new Vector3(transform.localScale.x * scaleRate, transform.localScale.y, transform.localScale.z);
     }
 }

@@ -74,6 +74,8 @@ public class GameOverScript : MonoBehaviour
 
 	private void HidePanel ()
 	{
+		light1.transform.DOKill();
+		light2.transform.DOKill();
 		gameObject.SetActive(false);
 	}
 

@@ -332,7 +332,7 @@ public class LevelController : MonoBehaviour
         LoadMenuAD();
     }
 
-    private void Destroy()
+    private void OnDestroy()
     {
         ADBehavior.instance.SetADClickCallback(null);
     }
@@ -831,7 +831,7 @@ public class LevelController : MonoBehaviour
             {
                 menuAD.Dispose();
                 menuAD = null;
-                LoadMenuAD();
+                ReloadMenuAD();
             }
             menuADShownCount = 0;
         }
@@ -1732,6 +1732,7 @@ public class LevelController : MonoBehaviour
         {
             magicShuffleAudio.Play();
         }
+        actions.Clear();
     }
 
     private bool UseMagic()
@@ -3363,10 +3364,10 @@ public class LevelController : MonoBehaviour
             }
             else if (action.origin == CardPlaceType.Foundation)
             {
-                scoreDelta = 10;
+                scoreDelta = 15;
                 if (gameMode != GameMode.Vegas)
                 {
-                    ScoreEffectShow.score.ShowScoreEffect(10, GetCardPosition(action.targetIndex.row, action.targetIndex.col), 0);
+                    ScoreEffectShow.score.ShowScoreEffect(15, GetCardPosition(action.targetIndex.row, action.targetIndex.col), 0);
                 }
             }
         }
@@ -4141,7 +4142,7 @@ public class LevelController : MonoBehaviour
             if (CardIntersect(pilePos, center) &&
                 PlayStrategy.CanAppendCard(pileCard, card))
             {
-                return center.x - pilePos.x;
+                return Mathf.Abs(center.x - pilePos.x);
             }
         }
         return null;

@@ -22,7 +22,7 @@ public class Loading : MonoBehaviour {
               foreach (Image image in imageList) {
                      var loadSequence = DOTween.Sequence();
                      loadSequence.Append(image.transform.DOLocalMove(image.transform.localPosition * 2, 0.5f));
-                     loadSequence.Append(image.transform.DOLocalMove(image.transform.localPosition / 2,
+                     loadSequence.Append(image.transform.DOLocalMove(image.transform.localPosition,
                             0.5f));
                      loadSequence.SetLoops(-1);
               }    

@@ -222,7 +222,7 @@ public class Magic : MonoBehaviour {
        }
 
        public void LookAtVideoFromHint () {
-              isVideoShowingFromHint = true;
+              isVideoShowingFromHint = RewardVideoAD.IsLoaded();
 
               if (RewardVideoAD.IsLoaded()) {
                      RewardVideoAD.ShowVideoAD();
@@ -279,7 +279,7 @@ public class Magic : MonoBehaviour {
               this.today = td;
               if (GetDate(this.today) > LastDate) {
                      LastDate = GetDate(this.today);
-                     CanLookADTime = 5;
+                     CanLookADTime = CAN_LOOK_AD_TIME;
               }
 
               if (!PlayerPrefs.HasKey("Sign_In_date") || PlayerPrefs.GetInt("Sign_In_date") < GetDate(this.today)) {
@@ -293,7 +293,7 @@ public class Magic : MonoBehaviour {
               if (CanLookADTime <= 0) {
                      CloseAdVideoButton();
                      SwitchVideoLoadImage(false);
-              }else if (CanLookADTime == 8) {
+              }else if (CanLookADTime > 0) {
                      if (isVideoAdLoading) {
                             SwitchVideoLoadImage(true);
                      }

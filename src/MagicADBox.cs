@@ -59,9 +59,9 @@ public class MagicADBox : MonoBehaviour {
                 }
                 else
                 {
-                    // No SetLoops here, so the magic box's highlight turns once over 12 s and then
-                    // stops.
-                    brightAnim.Append(bright.transform.DOLocalRotate(new Vector3(0, 0, -1200), 12, RotateMode.Fast)) ;
+                    // No SetLoops here, so the magic box's highlight spins through 1200 degrees over
+                    // 12 s and then stops.
+                    brightAnim.Append(bright.transform.DOLocalRotate(new Vector3(0, 0, -1200), 12, RotateMode.FastBeyond360)) ;
                 }
                 brightAnim.Play();
 

@@ -43,6 +43,7 @@ public class MenuAD : MonoBehaviour {
        }
 
        public void HideMenuAD () {
+              menuAD = null;
               iconImage.sprite = null;
               title.text = string.Empty;
               socialContext.text = string.Empty;
@@ -52,7 +53,7 @@ public class MenuAD : MonoBehaviour {
        public void LoadAd () {
               if (menuAD != null && menuAD.IsValid()) {
 
-                     transform.localScale = new Vector2(1, 1);
+                     transform.localScale = new Vector3(1, 1, 1);
                      title.text = menuAD.Title();
                      socialContext.text = menuAD.SocialContext();
                      redDotImage.SetActive(true);

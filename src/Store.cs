@@ -168,8 +168,6 @@ public class Store : MonoBehaviour
             HideLoading();  //hide the loading panel
             ChangeThemeImage(tempPath + "/" + id + "/data.json");    
             OnCloseClick();
-            Scene scene = UnityEngine.SceneManagement.SceneManager.GetSceneByName("Store");
-            UnityEngine.SceneManagement.SceneManager.UnloadSceneAsync(scene);
             LevelController.level.SendMessage("HideThemePanel");
         }
         else
@@ -224,9 +222,8 @@ public class Store : MonoBehaviour
         }
 
         HideLoading();
-        if (string.IsNullOrEmpty(www.error)) // succeed
+        if (string.IsNullOrEmpty(www.error) && SaveZip(id, url, www.bytes, string.Empty)) // succeed
         {
-            SaveZip(id, url, www.bytes, string.Empty);
             AnalyticsHelper.ReportPDEvent("ui_theme_store", "download_success", label);
         }
         else
@@ -234,6 +231,7 @@ public class Store : MonoBehaviour
             ShowNetErrorDialog();
             AnalyticsHelper.ReportPDEvent("ui_theme_store", "download_failed", label);
         }
+        www.Dispose();
     }
     /// <summary>
     /// change the theme sprite image
@@ -333,6 +331,7 @@ public class Store : MonoBehaviour
                         Directory.CreateDirectory(fileName);
                         continue;
                     }
+                    Directory.CreateDirectory(Path.GetDirectoryName(fileName));
                     fileStream = File.Create(fileName);
                     int size = 2048;
                     byte[] data = new byte[size];
@@ -377,7 +376,10 @@ public class Store : MonoBehaviour
             System.GC.Collect();
             System.GC.Collect(1);
         }
-        StartCoroutine(GetImage.getimage.ParseThemeFiles(ZipID));
+        if (IsSuccess)
+            StartCoroutine(GetImage.getimage.ParseThemeFiles(ZipID));
+        else
+            Directory.Delete(ZipID, true);
         return IsSuccess;
     }
 

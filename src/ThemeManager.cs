@@ -605,8 +605,8 @@ public class ThemeManager : MonoBehaviour {
 						{
 							BackgroundThemePanel.backgroundthemepanel.AddThemeBg();
 						}
-						shouldDownloadNext = true;
 					}
+					shouldDownloadNext = true;
 				}));
 
 				yield return new WaitUntil(()=>{
@@ -621,5 +621,6 @@ public class ThemeManager : MonoBehaviour {
 				}
 			}
 		}
+		flagIsDownloading = false;
 	}
 }

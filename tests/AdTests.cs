@@ -38,6 +38,59 @@ public class AdTests : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
+	public void AHintVideoAskedForBeforeAnyLoadedLeavesTheMagicStoreVideoItsReward()
+	{
+		DataFolder.Fresh();
+		// Reward video state is static: start with none loaded, as a new process does.
+		IxriTra.RewardVideoAD.OnADFailedToLoad = null;
+		IxriTra.RewardVideoAD.LoadVideoAD(null, null);
+		var runner = new global::Player.Runner();
+		runner.Start();
+		UnityEngine.WWW.HostMap[HTTPClient.POKER] = serverUrl;
+		runner.Wait(2);
+		// The first video loads 15 s in: the hint store's request now finds none and plays nothing.
+		Magic.magic.LookAtVideoFromHint();
+		runner.Click("BottomBar/OptionsButton");
+		runner.Wait(1);
+		runner.Click("OptionsPanel/GetMagicButton");
+		runner.Wait(3);
+		runner.Click("MagicStorePanel/AdButton");
+		runner.Wait(5);
+		Assert.NotNull(global::Player.Runner.Find("GetMagicPanel"));
+		Assert.Equal(3, Magic.magic.magicNum);
+	}
+
+	[Fact]
+	public void TheWinCacheLoadsANativeAdAndFetchesItsImages()
+	{
+		DataFolder.Fresh();
+		var runner = new global::Player.Runner();
+		runner.Start();
+		// The new-game placement's first ad is a native one, whose images are fetched by a coroutine once it loads.
+		IxriTra.CachableInterstitialAD.win.LoadAD(IxriTra.ADControl.NewGameADConfig(), new UnityEngine.GameObject("Impression"), null);
+		runner.Wait(1);
+		Assert.True(IxriTra.CachableInterstitialAD.win.HasCachedAD());
+		Assert.Equal(0, UnityEngine.Engine.ExceptionCount);
+	}
+
+	[Fact]
+	public void AnInterstitialShownOnLoadShowsOnceAndALaterLoadWaitsToBeAsked()
+	{
+		DataFolder.Fresh();
+		var runner = new global::Player.Runner();
+		runner.Start();
+		var ad = new IxriTra.InterstitialAD(2, "admob-game-win", 1);
+		ad.LoadAD(null, null);
+		ad.ShowOnLoaded();
+		runner.Wait(3);
+		// Shown and closed, it is gone; loaded again, it stays ready until shown.
+		Assert.False(ad.IsValid());
+		ad.LoadAD(null, null);
+		runner.Wait(3);
+		Assert.True(ad.IsValid());
+	}
+
+	[Fact]
 	public void AfterFiveHintsTheHintStoreVideoGivesHintsBack()
 	{
 		var player = Player();
@@ -136,7 +189,9 @@ public class AdTests : IClassFixture<ServerFixture>
 		state.cards.AddRange(state.stockCards);
 		SavedGames.Save(player.DataDir, state);
 
-		string output = player.Run("wait 3", Stock, "wait 1", Stock, "wait 1", "screen", "click AdBoxShuffle(Clone)", "wait 6", "screen", Stock, "wait 1", "screen");
+		// Undo after the shuffle finds nothing to take back: the reuse before it is gone with the old order.
+		string output = player.Run("wait 3", Stock, "wait 1", Stock, "wait 1", "screen", "click AdBoxShuffle(Clone)", "wait 6", "screen",
+			"click BottomBar/UndoButton", "wait 1", Stock, "wait 1", "screen");
 		var s = PlayerRun.Screens(output);
 		Assert.True(Panel(s[0], "AdBoxShuffle(Clone)/AdAnimBox"));
 		Assert.False(Panel(s[1], "AdAnimBox"));

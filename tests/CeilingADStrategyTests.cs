@@ -16,14 +16,17 @@ public class CeilingADStrategyTests
 	static ADConfigs Levels(int count)
 	{
 		var all = new[] { Level("a1", "b1"), Level("a2", "b2", "c2"), Level("a3", "b3", "c3"), Level("a4") };
-		// A level without ads is skipped.
-		return new ADConfigs { ceiling_1 = all[0], ceiling_2 = all[1], ceiling_3 = all[2], ceiling_4 = count > 3 ? all[3] : null, ceiling_6 = new ADConfig() };
+		// A level without ads, or with an empty list, is skipped.
+		return new ADConfigs { ceiling_1 = all[0], ceiling_2 = all[1], ceiling_3 = all[2], ceiling_4 = count > 3 ? all[3] : null,
+			ceiling_5 = new ADConfig { ads = new AD[0] }, ceiling_6 = new ADConfig() };
 	}
 
+	/// <summary>Each expected key may name alternatives, as "b3|c3", where the strategy picks at random.</summary>
 	static void Expect(ADConfigs configs, params string[] keys)
 	{
 		ADConfig result = CeilingADStrategy.GetCeilingADConfig(configs);
-		Assert.Equal(keys, result.ads.Select(a => a.key));
+		Assert.Equal(keys.Length, result.ads.Length);
+		Assert.All(keys.Zip(result.ads), p => Assert.Contains(p.Second.key, p.First.Split('|')));
 		Assert.Equal(Enumerable.Range(1, keys.Length), result.ads.Select(a => a.priority));
 		Assert.Equal(keys.Length, result.load_type);
 		Assert.Equal(1, result.enable);
@@ -37,9 +40,9 @@ public class CeilingADStrategyTests
 		// No fill known yet: the first ad of every level.
 		Expect(configs, "a1", "a2", "a3", "a4");
 
-		// Last ads of the two levels below, the first and a middle ad of this one, the next level's first.
+		// Last ads of the two levels below, the first and one later ad of this one, the next level's first.
 		CeilingADStrategy.UpdateLastHighestFillAD("c3");
-		Expect(configs, "b1", "c2", "a3", "b3", "a4");
+		Expect(configs, "b1", "c2", "a3", "b3|c3", "a4");
 		PlayerPrefs.Reload();
 		Assert.Equal(2, PlayerPrefs.GetInt("ceiling_max_lvl_idx"));
 		Assert.Equal(4, PlayerPrefs.GetInt("ceiling_total_level"));

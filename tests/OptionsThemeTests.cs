@@ -77,6 +77,8 @@ public class OptionsThemeTests
 		Assert.NotEmpty(fish);
 		Assert.All(fish, f => Assert.True(f.activeInHierarchy));
 		Vector3[] before = fish.Select(f => f.transform.position).ToArray();
+		// A tap on a fish still waiting to set off blows its bubbles and leaves it free to swim.
+		Assert.True(BackgroundEffects.bgEffects.FishClick(fish.First(f => f != BackgroundEffects.bgEffects.giftFish).transform.position));
 		// Each fish sets off after a random wait of up to 12 seconds.
 		runner.Wait(13);
 		Assert.Contains(fish, f => f.transform.position != before[fish.IndexOf(f)]);

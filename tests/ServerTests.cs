@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Text;
 using Server;
@@ -100,6 +101,25 @@ public class ServerTests : IClassFixture<ServerFixture>
 		var later = PlayerRun.Screens(player.Run("wait 3", "screen"))[0];
 		Assert.Contains("theme face ocean_face back ocean_back background ocean_bg", later);
 		Assert.DoesNotContain("[unity exception]", player.Errors);
+	}
+
+	[Fact]
+	public void AThemeZipWithoutFolderEntriesUnpacksIntoItsFolders()
+	{
+		DataFolder.Fresh();
+		var runner = new global::Player.Runner();
+		runner.Start();
+		runner.Wait(2);
+		runner.Click("BottomBar/ThemeButton");
+		runner.Wait(1);
+		runner.Click("ThemeDialog/StoreButton");
+		runner.Wait(3);
+		var zip = new MemoryStream();
+		using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
+		using (Stream entry = archive.CreateEntry("images/background.png").Open())
+			entry.Write(new byte[] { 1, 2, 3 });
+		Assert.True(Store.store.SaveZip("nested", string.Empty, zip.ToArray(), string.Empty));
+		Assert.Equal(3, new FileInfo(Path.Combine(GetImage.getimage.imagePath, "nested", "images", "background.png")).Length);
 	}
 
 	[Fact]

@@ -35,8 +35,11 @@ namespace IxriTra{
 		}
 
 		void Awake(){
+			if (GetComponent<CachableInterstitialAD> () != this) {
+				return;
+			}
 			newgame = this;
-			win = new CachableInterstitialAD ();
+			win = gameObject.AddComponent<CachableInterstitialAD> ();
 		}
 
 		public void LoadAD(ADConfig adConfig, GameObject impressionObject, UnityEngine.UI.Button[] buttons){

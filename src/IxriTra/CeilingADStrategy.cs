@@ -85,7 +85,7 @@ namespace IxriTra{
 				}else{
 					last3Levels.Add (lastLevelConfig.ads [0]);
 					if (lastLevelConfig.ads.Length >= 2){
-						int thirdIndex = Random.Range (1, lastLevelConfig.ads.Length - 1);
+						int thirdIndex = Random.Range (1, lastLevelConfig.ads.Length);
 						last3Levels.Add (lastLevelConfig.ads [thirdIndex]);
 					}
 				}
@@ -136,7 +136,7 @@ namespace IxriTra{
 		}
 
 		private static bool ShouldAddLevel(ADConfig config){
-			return config != null && config.ads != null;
+			return config != null && config.ads != null && config.ads.Length > 0;
 		}
 		
 		private static void SaveCurrentFillLevel(){

@@ -175,6 +175,7 @@ namespace IxriTra
 		// AdMob -------------------
 		void LoadAdMob()
 		{
+			DestroyAdMob();
 			InterstitialAd ad = new InterstitialAd(ADKey);
 			AdRequest request = new AdRequest.Builder().Build();
 			ad.LoadAd(request);
@@ -189,6 +190,7 @@ namespace IxriTra
 				}
 				if (shouldShowOnLoaded)
 				{
+					shouldShowOnLoaded = false;
 					ad.Show();
 				}
 				AnalyticsHelper.ReportPDEvent("admob", ADKey, "fill");
@@ -229,6 +231,7 @@ namespace IxriTra
 		// Facebook -------------------------
 		void LoadFBInterstial(GameObject gameObject)
 		{
+			DestroyFB();
 			var interstitialAd = new AudienceNetwork.InterstitialAd(ADKey);
 			interstitialAd.Register(gameObject);
 			interstitialAd.InterstitialAdDidLoad = () =>
@@ -241,6 +244,7 @@ namespace IxriTra
 				}
 				if (shouldShowOnLoaded)
 				{
+					shouldShowOnLoaded = false;
 					interstitialAd.Show();
 				}
 				AnalyticsHelper.ReportPDEvent("audience", ADKey, "fill");

@@ -143,9 +143,9 @@ namespace IxriTra
 				{
 					Debug.Log("AD " + index + " load failed");
 					adStatuses[index] = ADStatus.LoadFailure;
-					ADFinishLoading(ad);
 					currentADIndex++;
 					LoadADSequently(gameObject, buttons);
+					ADFinishLoading(ad);
 				};
 				if (ad.ADType == InterstitialADType.FBInterstial)
 				{

@@ -161,6 +161,7 @@ namespace UnityEngine
 			catch (Exception e) { failure = e.InnerException != null ? e.InnerException.Message : e.Message; }
 		}
 		public string error { get { if (!isDone) return null; Complete(); return failure; } }
+		public void Dispose() { if (request != null && request.IsCompletedSuccessfully) request.Result.Dispose(); }
 		public byte[] bytes { get { if (!isDone) return new byte[0]; Complete(); return body ?? new byte[0]; } }
 		public string text { get { return Encoding.UTF8.GetString(bytes); } }
 		public Texture2D texture
