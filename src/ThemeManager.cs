@@ -566,7 +566,6 @@ public class ThemeManager : MonoBehaviour {
 
 		string path = flagImagePath + "/" + urlFlag;
 		bool shouldDownloadNext = false;
-		int failDownloadNum = 0;
 		for(int i=0; i<themeFlagNum; ++i)
 		{
 			string truePath = path;
@@ -585,7 +584,6 @@ public class ThemeManager : MonoBehaviour {
 				{
 					if(www==null || !string.IsNullOrEmpty(www.error))
 					{
-						failDownloadNum++;
 						shouldDownloadNext = true;
 						return;
 					}					
@@ -615,10 +613,6 @@ public class ThemeManager : MonoBehaviour {
 				});
 
 				shouldDownloadNext = false;
-				if(i == (themeFlagNum-1) && failDownloadNum > 0)
-				{
-					flagIsDownloading = false;
-				}
 			}
 		}
 		flagIsDownloading = false;
