@@ -106,7 +106,7 @@ public class DailyRecord
 
         if (records.Count == 3)
         {
-            AppEventsUtil.logEvent("daily_3");
+            AppEventsUtil.logEvent(AppEventsUtil.EVENT_DAILY_3);
         }
     }
 }

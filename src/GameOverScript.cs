@@ -243,7 +243,7 @@ public class GameOverScript : MonoBehaviour
 		}
 		if (record.totalGamesTrue == 5)
 		{
-			AppEventsUtil.logEvent("new_game");
+			AppEventsUtil.logEvent(AppEventsUtil.EVENT_NEW_GAME_5);
 		}
 
 		if (record.scoreRecordList == null)
@@ -264,7 +264,7 @@ public class GameOverScript : MonoBehaviour
 		
 		if (record.gamesWonTrue == 1)
 		{
-			AppEventsUtil.logEvent("first_win");
+			AppEventsUtil.logEvent(AppEventsUtil.EVENT_FIRST_WIN);
 		}
 
 		if (result.vegasMode)

@@ -269,7 +269,7 @@ public class LevelController : MonoBehaviour
         string deck = null;
         if (UserActiveInfo.IsFirstLaunch())
         {
-            deck = "41K39493J48364313223K4913421Q1K14492116181T1T222J1Q251J224T372426313K28212Q3147374T443625352J3Q433718454";
+            deck = Card.FIRST_DECK;
             PlayerPrefs.SetInt("hint_limit", 1);
         }
 
@@ -1173,7 +1173,7 @@ public class LevelController : MonoBehaviour
         {
             return;
         }
-        if (hintLimit && hintTimes == 5 && hintStorePanel == null)
+        if (hintLimit && hintTimes == CAN_HINT_TIME && hintStorePanel == null)
         {
             if (RewardVideoAD.IsLoaded())
             {
@@ -2191,7 +2191,7 @@ public class LevelController : MonoBehaviour
             if (record.totalGamesTrue % 10 == 0)
                 AppEventsUtil.logDealEvent(record.totalGamesTrue.ToString());
             if (record.totalGamesTrue == 5)
-                AppEventsUtil.logEvent("new_game");
+                AppEventsUtil.logEvent(AppEventsUtil.EVENT_NEW_GAME_5);
             GameRecord.SaveRecord();
         }
         if (gameMode == GameMode.DailyChallenge)
@@ -2211,7 +2211,7 @@ public class LevelController : MonoBehaviour
         GenerateCards(true);
         GameSession.currentSession.totalCount++;
         if (GameSession.currentSession.totalCount == 3 && UserActiveInfo.IsFirstLaunch())
-            AppEventsUtil.logEvent("first_3_deals");
+            AppEventsUtil.logEvent(AppEventsUtil.EVENT_FIRST_PLAY_3);
         HideAdBoxAnim();
     }
 
@@ -2253,14 +2253,14 @@ public class LevelController : MonoBehaviour
             }
             actions = new Stack<CardAction>();
 
-            tableauStacks = new List<Card>[7];
-            for (int i = 0; i < 7; i++)
+            tableauStacks = new List<Card>[GameModeStrategy.PILE_COUNT];
+            for (int i = 0; i < GameModeStrategy.PILE_COUNT; i++)
             {
                 tableauStacks[i] = new List<Card>();
             }
-            for (int j = 0; j < 7; j++)
+            for (int j = 0; j < GameModeStrategy.PILE_COUNT; j++)
             {
-                for (int i = j; i < 7; i++)
+                for (int i = j; i < GameModeStrategy.PILE_COUNT; i++)
                 {
                     Card card = cards[cardIndex];
                     card.revealed = i == j;
@@ -2270,8 +2270,8 @@ public class LevelController : MonoBehaviour
             }
             stockCards = cards.GetRange(cardIndex, cards.Count - cardIndex);
             wasteCards = new List<Card>();
-            foundationStacks = new Stack<Card>[4];
-            for (int i = 0; i < 4; i++)
+            foundationStacks = new Stack<Card>[GameModeStrategy.FOUNDATION_COUNT];
+            for (int i = 0; i < GameModeStrategy.FOUNDATION_COUNT; i++)
             {
                 foundationStacks[i] = new Stack<Card>();
             }
@@ -2319,9 +2319,9 @@ public class LevelController : MonoBehaviour
         if (startNewDeal)
         {
             Sequence mySequence = DOTween.Sequence();
-            for (int j = 0; j < 7; j++)
+            for (int j = 0; j < GameModeStrategy.PILE_COUNT; j++)
             {
-                for (int i = j; i < 7; i++)
+                for (int i = j; i < GameModeStrategy.PILE_COUNT; i++)
                 {
                     List<Card> pile = tableauStacks[i];
                     if (j >= pile.Count)
@@ -2434,9 +2434,9 @@ public class LevelController : MonoBehaviour
 
     private bool IsComplete()
     {
-        if (foundationStacks == null || foundationStacks.Length != 4)
+        if (foundationStacks == null || foundationStacks.Length != GameModeStrategy.FOUNDATION_COUNT)
             return false;
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < GameModeStrategy.FOUNDATION_COUNT; i++)
         {
             if (foundationStacks[i].Count != 13)
                 return false;
@@ -2792,7 +2792,7 @@ public class LevelController : MonoBehaviour
 
     private int? HitFoundationCard(Vector3 pos)
     {
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < GameModeStrategy.FOUNDATION_COUNT; i++)
         {
             float x = foundationPos.x + i * FOUNDATION_SPACE;
             if (CardContainsPoint(new Vector3(x, foundationPos.y), pos))
@@ -3094,7 +3094,7 @@ public class LevelController : MonoBehaviour
 
         if (!hasNextMove)
         {
-            for (int i = 0; i < 7; i++)
+            for (int i = 0; i < GameModeStrategy.PILE_COUNT; i++)
             {
                 if (draggingOriginType == CardPlaceType.Tableau && i == draggingCardIndex.col)
                 {
@@ -4041,7 +4041,7 @@ public class LevelController : MonoBehaviour
         bool dragCardIsAce = dragCard.IsAce();
         int? result = null;
 
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < GameModeStrategy.FOUNDATION_COUNT; i++)
         {
             float x = foundationPos.x + i * FOUNDATION_SPACE;
             if (CardIntersect(new Vector3(x, foundationPos.y), dragCardPos))
@@ -4375,7 +4375,7 @@ public class LevelController : MonoBehaviour
     private int GetColumn(float x)
     {
         float beginX = -5.31500053f;
-        int col = (int)((x - beginX) / (CARD_WIDTH + 0.085f));
+        int col = (int)((x - beginX) / (CARD_WIDTH + PILE_SPACE_H));
         return col;
     }
 
@@ -4524,7 +4524,7 @@ public class LevelController : MonoBehaviour
         String bannerNativeKey = null;
         foreach (AD ad in config.ads)
         {
-            if (ad.IsFaceBook() && ad.key_style == 3)
+            if (ad.IsFaceBook() && ad.key_style == (int)ADKeyStyleType.CenterNativePage)
             {
                 bannerNativeKey = ad.key;
             }

@@ -260,7 +260,7 @@ public class Magic : MonoBehaviour {
               GameRecord.record.magicConsumedCount++;
               GameRecord.SaveRecord();
               if (GameRecord.record.magicConsumedCount == 5) {
-                     AppEventsUtil.logEvent("use_magic");
+                     AppEventsUtil.logEvent(AppEventsUtil.EVENT_MAGICS_5);
               }
        }
 

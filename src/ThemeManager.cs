@@ -155,7 +155,7 @@ public class ThemeManager : MonoBehaviour {
 	{
 		Vector2 spritePivot = new Vector2(0.5f,0.5f);
 		int left = (NUM_FRAMES_X - 1) * TILE_UNIT_WIDTH;
-		Rect cardBackRect = new Rect (left, 0, 144, 218);
+		Rect cardBackRect = new Rect (left, 0, TILE_UNIT_WIDTH, TILE_UNIT_HEIGHT);
 		for (int i = 0; i < cardfaces.Count; i++) 
 		{
 			Texture2D tex = cardfaces [i];
@@ -281,7 +281,7 @@ public class ThemeManager : MonoBehaviour {
 					{
 						Rect rect = new Rect(i * TILE_UNIT_WIDTH, 
 											(NUM_FRAMES_Y - (j+1)) * TILE_UNIT_HEIGHT, 
-							                 144, 218);
+							                 TILE_UNIT_WIDTH, TILE_UNIT_HEIGHT);
 						Sprite sp = Sprite.Create(tilesTexture, rect, spritePivot, 100, 0, SpriteMeshType.FullRect);
 						sprites.Add(sp);
 					}
@@ -311,7 +311,7 @@ public class ThemeManager : MonoBehaviour {
 			{
 				Rect rect = new Rect(i * TILE_UNIT_WIDTH, 
 				                     (NUM_FRAMES_Y - (j+1)) * TILE_UNIT_HEIGHT, 
-				                     144, 218);
+				                     TILE_UNIT_WIDTH, TILE_UNIT_HEIGHT);
 				Sprite sp = Sprite.Create(tilesTexture, rect, spritePivot, 100);
 				sprites.Add(sp);
 			}
@@ -324,7 +324,7 @@ public class ThemeManager : MonoBehaviour {
 	{
 		Vector2 spritePivot = new Vector2(0.5f,0.5f);
 		int left = (NUM_FRAMES_X - 1) * TILE_UNIT_WIDTH;
-		Rect cardBackRect = new Rect (left, 0, 144, 218);
+		Rect cardBackRect = new Rect (left, 0, TILE_UNIT_WIDTH, TILE_UNIT_HEIGHT);
 		cardThemeItems.Insert(1,Sprite.Create(texture, cardBackRect, spritePivot, 100));
 
 		List<Sprite> sprites = new List<Sprite>();
@@ -334,7 +334,7 @@ public class ThemeManager : MonoBehaviour {
 			{
 				Rect rect = new Rect(i * TILE_UNIT_WIDTH, 
 				                     (NUM_FRAMES_Y - (j+1)) * TILE_UNIT_HEIGHT, 
-				                     144, 218);
+				                     TILE_UNIT_WIDTH, TILE_UNIT_HEIGHT);
 				Sprite sp = Sprite.Create(texture, rect, spritePivot, 100);
 				sprites.Add(sp);
 			}
@@ -383,7 +383,7 @@ public class ThemeManager : MonoBehaviour {
 			GameRecord.SaveRecord ();
 
 			if(GameRecord.record.themeChangedCount == 3){
-				AppEventsUtil.logEvent ("set_theme");
+				AppEventsUtil.logEvent (AppEventsUtil.EVENT_THEMES_3);
 			}
 		}
 	}

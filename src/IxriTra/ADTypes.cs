@@ -16,7 +16,7 @@ namespace IxriTra
 	};
 
 	/// <summary>
-	/// 0 loads only the first ad; Sequence tries the next after a failure; Concurrency loads all.
+	/// Single loads only the first ad; Sequence tries the next after a failure; Concurrency loads all.
 	/// </summary>
 	public enum ADLoadType
 	{

@@ -23,25 +23,25 @@ namespace IxriTra
 		public InterstitialAD(int adNetwork, string key, int keyStyle = 0)
 		{
 			InterstitialADType type = InterstitialADType.Unknown;
-			if (adNetwork == 2)
+			if (adNetwork == (int)ADNetworkType.Admob)
 			{
 				type = InterstitialADType.AdMobInterstial;
 			}
-			else if (adNetwork == 1)
+			else if (adNetwork == (int)ADNetworkType.AudienceNetwork)
 			{
 				type = InterstitialADType.FBInterstial;
 			}
 			ADType = type;
 			ADKey = key;
-			if (keyStyle == 2)
+			if (keyStyle == (int)ADKeyStyleType.FullNativePage)
 			{
 				ADStyle = InterstitialADStyle.FBNativeFull;
 			}
-			else if (keyStyle == 3)
+			else if (keyStyle == (int)ADKeyStyleType.CenterNativePage)
 			{
 				ADStyle = InterstitialADStyle.FBNativeCenter;
 			}
-			else if (keyStyle == 4)
+			else if (keyStyle == (int)ADKeyStyleType.CardNativePage)
 			{
 				ADStyle = InterstitialADStyle.FBNativeCard;
 			}

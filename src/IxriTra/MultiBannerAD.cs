@@ -24,7 +24,7 @@ namespace IxriTra
 			loaded = false;
 			foreach (var ad in adConfig.ads)
 			{
-				if (ad.key_style == 1 || ad.key_style == 2)
+				if (ad.key_style == (int)BannerADType.FBBanner || ad.key_style == (int)BannerADType.AdMobBanner)
 				{
 					int index = banners.Count;
 					BannerAD bannerView = new BannerAD(ad);

@@ -51,7 +51,7 @@ namespace IxriTra
 
 		public void LoadAD(GameObject gameObject, Button[] buttons = null)
 		{
-			if (loadType == 0)
+			if (loadType == ADLoadType.Single)
 			{
 				LoadSingleAD(gameObject, buttons);
 			}

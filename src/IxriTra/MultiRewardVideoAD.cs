@@ -28,11 +28,11 @@ namespace IxriTra
 			if (currentLoadingIndex < currentConfig.ads.Length)
 			{
 				AD ad = currentConfig.ads[currentLoadingIndex];
-				if (ad.ad_network == 1)
+				if (ad.ad_network == (int)ADNetworkType.AudienceNetwork)
 				{
 					LoadFacebookAD(gameObject, ad.key);
 				}
-				else if (ad.ad_network == 8)
+				else if (ad.ad_network == (int)ADNetworkType.UnityAds)
 				{
 					if (Advertisement.IsReady(ad.key))
 					{
@@ -81,7 +81,7 @@ namespace IxriTra
 			};
 			ad.rewardedVideoAdWillLogImpression = () =>
 			{
-				AnalyticsHelper.ReportPDOnImpression(key, 17, 1);
+				AnalyticsHelper.ReportPDOnImpression(key, (int)ADType.flip_video, 1);
 				AnalyticsHelper.ReportPDEvent("audience", key, "impression");
 			};
 			ad.RewardedVideoAdComplete = () =>
