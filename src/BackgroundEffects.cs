@@ -190,14 +190,14 @@ public class BackgroundEffects : MonoBehaviour
                 if (!giftFishIsMove)
                 {
                     giftFishIsMove = true;
-                    Vector3 Nextpos = nextpos;
+                    Vector3 regularNextPos = nextpos;
                     nextpos = GetGiftFishNextPos(fish);
                     fish.transform.localScale = new Vector3(fish.transform.localScale.x * -1, 1, 1);
                     fish.transform.DOLocalMove(nextpos, GetGiftDeliveryTime(fish.transform.localPosition, nextpos, waitTime/2f));
                     yield return new WaitWhile(() => isGiftFishShowing==true);
                     yield return new WaitForSeconds(1f);
                     giftFishIsMove = false;
-                    fish.transform.DOLocalMove(Nextpos, waitTime / 2f);
+                    fish.transform.DOLocalMove(regularNextPos, waitTime / 2f);
                     yield return new WaitForSeconds(waitTime/2f + Random.Range(1f, 3f));
                 }
                 continue;

@@ -84,18 +84,18 @@ public class BackgroundThemePanel : MonoBehaviour {
 
     }
 
-    public void ChooseCard(int cardIndex)
+    public void ChooseCard(int backgroundIndex)
     {
-        highlightImage.transform.DOLocalMove(new Vector3(START_POS + SPACE * cardIndex, highlightImage.transform.localPosition.y), 0.2f);
-        ThemeManager.manager.SetBackgroundIndex(cardIndex);
+        highlightImage.transform.DOLocalMove(new Vector3(START_POS + SPACE * backgroundIndex, highlightImage.transform.localPosition.y), 0.2f);
+        ThemeManager.manager.SetBackgroundIndex(backgroundIndex);
         LevelController.level.SendMessage("ChangeBackground");
         LevelController.level.SendMessage("PlaySelectAudio");
     }
 
-    public void ChooseCardNoMusic(int cardIndex)
+    public void ChooseCardNoMusic(int backgroundIndex)
     {
-        highlightImage.transform.DOLocalMove(new Vector3(START_POS + SPACE * cardIndex, highlightImage.transform.localPosition.y), 0.2f);
-        ThemeManager.manager.SetBackgroundIndex(cardIndex);
+        highlightImage.transform.DOLocalMove(new Vector3(START_POS + SPACE * backgroundIndex, highlightImage.transform.localPosition.y), 0.2f);
+        ThemeManager.manager.SetBackgroundIndex(backgroundIndex);
         LevelController.level.SendMessage("ChangeBackground");
     }
 

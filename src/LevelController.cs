@@ -585,10 +585,10 @@ public class LevelController : MonoBehaviour
     public void PlayStarsFlashedAcross(GameObject taget, Vector3 startPos, Vector3 endPos)
     {
 
-        Vector2 fen = new Vector2(startPos.x, startPos.y);
-        Vector2 start = new Vector2(endPos.x, endPos.y); //新位置
+        Vector2 startPoint = new Vector2(startPos.x, startPos.y);
+        Vector2 endPoint = new Vector2(endPos.x, endPos.y); //新位置
         //计算当前两点之间的距离
-        float distance = Vector2.Distance(fen, start) / 2;
+        float distance = Vector2.Distance(startPoint, endPoint) / 2;
         //得到两点之间的中点
         float middle_x = (startPos.x + endPos.x) / 2;
         float middle_y = (startPos.y + endPos.y) / 2;
@@ -603,9 +603,9 @@ public class LevelController : MonoBehaviour
         for (int i = 0; i < 100; i++)
         {
             //PO曲线
-            Vector2 l_1 = Vector2.Lerp(fen, control, i / times);
+            Vector2 l_1 = Vector2.Lerp(startPoint, control, i / times);
             //P1曲线
-            Vector2 l_2 = Vector2.Lerp(control, start, i / times);
+            Vector2 l_2 = Vector2.Lerp(control, endPoint, i / times);
             //最终曲线
             Vector2 q_0 = Vector2.Lerp(l_1, l_2, i / times);
             point.Add(q_0);
@@ -1895,7 +1895,7 @@ public class LevelController : MonoBehaviour
         gameOverPanel.SendMessage("SetNewDealButtonText", doneText);
         gameOverPanel.SendMessage("ShowPanel");
         int finalScore = totalScore;
-        int secondScore = 0;
+        int timeBonus = 0;
         if (gameMode == GameMode.Vegas)
         {
             finalScore = 52 * 5 - 52;
@@ -1904,11 +1904,11 @@ public class LevelController : MonoBehaviour
         {
             if (time >= 30)
             {
-                secondScore = 7 * 10 * 10000 / (int)time;
+                timeBonus = 7 * 10 * 10000 / (int)time;
             }
         }
-        gameOverPanel.SendMessage("SetResult", new GameResult(finalScore, time, moves, secondScore, gameMode == GameMode.Vegas));
-        SetScore(finalScore + secondScore);
+        gameOverPanel.SendMessage("SetResult", new GameResult(finalScore, time, moves, timeBonus, gameMode == GameMode.Vegas));
+        SetScore(finalScore + timeBonus);
 
         if (gameMode == GameMode.DailyChallenge && challengeInfo != null)
         {
@@ -2019,7 +2019,7 @@ public class LevelController : MonoBehaviour
 
     private void ShowLoseDialog()
     {
-        String cancelText = LanguageManager.Instance.Get("continue");
+        String magicText = LanguageManager.Instance.Get("continue");
         String yesText = LanguageManager.Instance.Get("dlg_new_deal");
         String noText = LanguageManager.Instance.Get("dlg_replay");
         String message = LanguageManager.Instance.Get("dlg_no_moves") + ". " + LanguageManager.Instance.Get("dlg_no_moves_message");
@@ -2074,7 +2074,7 @@ public class LevelController : MonoBehaviour
         loseDialogPanel.SendMessage("SetCloseAction", closeAction);
         loseDialogPanel.SendMessage("SetNegtiveText", noText);
         loseDialogPanel.SendMessage("SetPositiveText", yesText);
-        loseDialogPanel.SendMessage("SetMagicText", cancelText);
+        loseDialogPanel.SendMessage("SetMagicText", magicText);
     }
 
     public void ShowDraw3Dialog()
@@ -2124,8 +2124,8 @@ public class LevelController : MonoBehaviour
 
         isSwitchingBar = true;
         bottomBarHidden = !bottomBarHidden;
-        float delta = bottomBarHidden ? -1038.5f : BOTTOM_BAR_Y;
-        bottomBar.transform.DOLocalMoveY(delta, 0.2f).OnComplete(() =>
+        float bottomBarY = bottomBarHidden ? -1038.5f : BOTTOM_BAR_Y;
+        bottomBar.transform.DOLocalMoveY(bottomBarY, 0.2f).OnComplete(() =>
         {
             isSwitchingBar = false;
         });
@@ -2136,10 +2136,10 @@ public class LevelController : MonoBehaviour
         magicbutton.transform.DOLocalMoveX(magicX, 0.2f);
         magicbutton.GetComponent<CanvasGroup>().DOFade(magicAlpha, 0.2f);
 
-        float floatingVideoX = bottomBarHidden ? -750 : FLOATINGVIDEO_BUTTON_X;
-        int floatingVideoAlpha = bottomBarHidden ? 0 : 1;
-        gameModePanel.transform.DOLocalMoveX(floatingVideoX, 0.2f);
-        gameModePanel.GetComponent<CanvasGroup>().DOFade(floatingVideoAlpha, 0.2f);
+        float gameModePanelX = bottomBarHidden ? -750 : FLOATINGVIDEO_BUTTON_X;
+        int gameModePanelAlpha = bottomBarHidden ? 0 : 1;
+        gameModePanel.transform.DOLocalMoveX(gameModePanelX, 0.2f);
+        gameModePanel.GetComponent<CanvasGroup>().DOFade(gameModePanelAlpha, 0.2f);
         if (bottomBarHidden)
         {
             if (!isBannerADLoaded && !isLoadingBannerNativeAD)
@@ -2163,13 +2163,13 @@ public class LevelController : MonoBehaviour
 
     /// <summary>
     /// 重启游戏
-    /// gameMode: 新一轮的游戏模式
+    /// newGameMode: 新一轮的游戏模式
     /// retry: 保留当前牌型，重新开始
     /// </summary>
-    private void RestartGame(GameMode gamemode, bool retry, string eventTrigger)
+    private void RestartGame(GameMode newGameMode, bool retry, string eventTrigger)
     {
-        gameMode = gamemode;
-        gameModeText.text = GetGameModeText(gamemode);
+        gameMode = newGameMode;
+        gameModeText.text = GetGameModeText(newGameMode);
 
         if (cards != null)
         {
@@ -2198,10 +2198,10 @@ public class LevelController : MonoBehaviour
         {
             InitializeCards(false, null, challengeInfo.deck);
         }
-        else if (gamemode == GameMode.Quick)
+        else if (newGameMode == GameMode.Quick)
         {
-            List<Card> testCards = retry ? cards : Card.SovableCards(lastGameWin);
-            GameState state = GameModeStrategy.GenerateQuickModeGameState(testCards);
+            List<Card> quickModeCards = retry ? cards : Card.SovableCards(lastGameWin);
+            GameState state = GameModeStrategy.GenerateQuickModeGameState(quickModeCards);
             InitializeCards(false, state);
         }
         else
@@ -2538,35 +2538,35 @@ public class LevelController : MonoBehaviour
     private void HandleTouchUpdate()
     {
         Vector3 originMousePos = Input.mousePosition;
-        Vector3 screenPos = Camera.main.ScreenToWorldPoint(new Vector3(originMousePos.x, originMousePos.y, 0));
+        Vector3 worldPos = Camera.main.ScreenToWorldPoint(new Vector3(originMousePos.x, originMousePos.y, 0));
 
         if (Input.GetMouseButtonDown(0) && Magic.magic.GetCurrentGiftStrategy() &&
-            HitGiftBubble(screenPos))
+            HitGiftBubble(worldPos))
         {
             OnBG4FloatingVideoButtonClick();
             return;
         }
 
         if (Input.GetMouseButtonDown(0) && isfloatingHowToPlayShowing &&
-            HitFloatingHowToPlayButton(screenPos))
+            HitFloatingHowToPlayButton(worldPos))
         {
             return;
         }
 
         if (!IsPlayingGame)
         {
-            if (Input.GetMouseButtonDown(0) && screenPos.y < PILE_START_Y)
+            if (Input.GetMouseButtonDown(0) && worldPos.y < PILE_START_Y)
             {
-                if (!isBannerADLoaded || screenPos.y > BANNER_TOP)
+                if (!isBannerADLoaded || worldPos.y > BANNER_TOP)
                 {
-                    if (!HitBottomBar(screenPos))
+                    if (!HitBottomBar(worldPos))
                     {
-                        if (screenPos.x < 5.4f && screenPos.x > -5.4f && BackgroundEffects.bgEffects.FishClick(screenPos))
+                        if (worldPos.x < 5.4f && worldPos.x > -5.4f && BackgroundEffects.bgEffects.FishClick(worldPos))
                         {
                             return;
                         }
                         SwitchBottomBar();
-                        BackgroundEffects.bgEffects.WhetherCanShake(screenPos);
+                        BackgroundEffects.bgEffects.WhetherCanShake(worldPos);
                     }
                 }
             }
@@ -2575,7 +2575,7 @@ public class LevelController : MonoBehaviour
 
         if (Input.GetMouseButtonDown(0))
         {
-            bool hitStock = HitStockCard(screenPos);
+            bool hitStock = HitStockCard(worldPos);
             if (hitStock)
             {
                 if (stockCards.Count > 0 || (wasteCards.Count > 0 && ReuseWasteEnabled()))
@@ -2594,7 +2594,7 @@ public class LevelController : MonoBehaviour
             else if (!isDragging)
             {
 
-                CardIndex tableauCardIndex = HitTableauCard(screenPos);
+                CardIndex tableauCardIndex = HitTableauCard(worldPos);
                 if (tableauCardIndex != null)
                 {
                     Vector3 cardPos = GetCardPosition(tableauCardIndex.row, tableauCardIndex.col);
@@ -2608,12 +2608,12 @@ public class LevelController : MonoBehaviour
                     }
                     isDragging = true;
                     originPosition = cardPos;
-                    draggingOffset = originPosition - screenPos;
+                    draggingOffset = originPosition - worldPos;
                     draggingCardIndex = tableauCardIndex;
                     draggingOriginType = CardPlaceType.Tableau;
                     revealAfterMoving = pile.Count > 0 && (!pile[pile.Count - 1].revealed);
                 }
-                else if (HitWasteCard(screenPos))
+                else if (HitWasteCard(worldPos))
                 {
                     Vector3 wastePos = GetWasteTopPosition();
                     Card aCard = wasteCards[wasteCards.Count - 1];
@@ -2623,14 +2623,14 @@ public class LevelController : MonoBehaviour
                     draggingCards.Add(aCard);
                     isDragging = true;
                     originPosition = wastePos;
-                    draggingOffset = originPosition - screenPos;
+                    draggingOffset = originPosition - worldPos;
                     draggingCardIndex = new CardIndex(wasteCards.Count, 0);
                     draggingOriginType = CardPlaceType.Waste;
                     revealAfterMoving = false;
                 }
                 else
                 {
-                    int? foundationIndex = HitFoundationCard(screenPos);
+                    int? foundationIndex = HitFoundationCard(worldPos);
                     if (foundationIndex != null)
                     {
                         int index = (int)foundationIndex;
@@ -2643,24 +2643,24 @@ public class LevelController : MonoBehaviour
                             draggingCards.Add(aCard);
                             isDragging = true;
                             originPosition = GetFoundationCardsPosition(index);
-                            draggingOffset = originPosition - screenPos;
+                            draggingOffset = originPosition - worldPos;
                             draggingCardIndex = new CardIndex(pile.Count, index);
                             draggingOriginType = CardPlaceType.Foundation;
                             revealAfterMoving = false;
                         }
                     }
-                    else if (screenPos.y < PILE_START_Y)
+                    else if (worldPos.y < PILE_START_Y)
                     {
-                        if (!isBannerADLoaded || screenPos.y > BANNER_TOP)
+                        if (!isBannerADLoaded || worldPos.y > BANNER_TOP)
                         {
-                            if (!HitBottomBar(screenPos))
+                            if (!HitBottomBar(worldPos))
                             {
-                                if (screenPos.x < 5.4f && screenPos.x > -5.4f && BackgroundEffects.bgEffects.FishClick(screenPos))
+                                if (worldPos.x < 5.4f && worldPos.x > -5.4f && BackgroundEffects.bgEffects.FishClick(worldPos))
                                 {
                                     return;
                                 }
                                 SwitchBottomBar();
-                                BackgroundEffects.bgEffects.WhetherCanShake(screenPos);
+                                BackgroundEffects.bgEffects.WhetherCanShake(worldPos);
                             }
                         }
 
@@ -2681,8 +2681,8 @@ public class LevelController : MonoBehaviour
 
             bool wasTap = false;
             if (Time.time - mouseDownTime < ACTION_DURATION &&
-                Mathf.Abs(moveDelta.x) < AUTO_ACTION_DURATION &&
-                Mathf.Abs(moveDelta.y) < AUTO_ACTION_DURATION)
+                Mathf.Abs(moveDelta.x) < 0.1f &&
+                Mathf.Abs(moveDelta.y) < 0.1f)
             {
                 moveAction = ArrangeDraggingCardAction();
                 wasTap = true;
@@ -2735,7 +2735,7 @@ public class LevelController : MonoBehaviour
 
         if (Input.GetMouseButton(0) && isDragging)
         {
-            Vector3 position = screenPos + draggingOffset;
+            Vector3 position = worldPos + draggingOffset;
             if (draggingCards[0].GetSortingOrder() < DRAG_ORDER)
             {
                 for (int i = 0; i < draggingCards.Count; i++)
@@ -3206,11 +3206,11 @@ public class LevelController : MonoBehaviour
             float targetY = dropPos.y - REVEALED_PILE_SPACE_V * i;
             if (shake)
             {
-                cardObj.transform.DOMove(new Vector3(dropPos.x + AUTO_ACTION_DURATION, targetY), 0.05f).OnComplete(delegate ()
+                cardObj.transform.DOMove(new Vector3(dropPos.x + 0.1f, targetY), 0.05f).OnComplete(delegate ()
                 {
-                    cardObj.transform.DOMove(new Vector3(dropPos.x - AUTO_ACTION_DURATION, targetY), 0.05f).OnComplete(delegate ()
+                    cardObj.transform.DOMove(new Vector3(dropPos.x - 0.1f, targetY), 0.05f).OnComplete(delegate ()
                     {
-                        cardObj.transform.DOMove(new Vector3(dropPos.x + AUTO_ACTION_DURATION, targetY), 0.05f).OnComplete(delegate ()
+                        cardObj.transform.DOMove(new Vector3(dropPos.x + 0.1f, targetY), 0.05f).OnComplete(delegate ()
                         {
                             cardObj.transform.DOMove(new Vector3(dropPos.x, targetY), 0.05f).OnComplete(delegate ()
                             {
@@ -3247,16 +3247,16 @@ public class LevelController : MonoBehaviour
         stockHintCount = 0;
         if (autoCollectButton.activeSelf)
         {
-            bool noFullFlipped = true;
+            bool allRevealed = true;
             foreach (List<Card> pile in tableauStacks)
             {
                 if (pile.Count > 0 && (!pile[0].revealed))
                 {
-                    noFullFlipped = false;
+                    allRevealed = false;
                     break;
                 }
             }
-            if (!noFullFlipped)
+            if (!allRevealed)
             {
                 autoCollectButton.SetActive(false);
             }
@@ -3529,9 +3529,9 @@ public class LevelController : MonoBehaviour
                     boomParticleSystem.GetComponent<Renderer>().sortingLayerName = "Particle";
                     boomParticleSystem.Play();
                     card.SetReveal(true);
-                    Vector3 beginPos = foundationPos + new Vector3(FOUNDATION_SPACE * action.targetIndex.col, 0);
+                    Vector3 targetPos = foundationPos + new Vector3(FOUNDATION_SPACE * action.targetIndex.col, 0);
                     card.SetSortingOrder(DRAG_ORDER);
-                    card.obj.transform.DOMove(beginPos, 0.4f).OnComplete(delegate ()
+                    card.obj.transform.DOMove(targetPos, 0.4f).OnComplete(delegate ()
                         {
                             card.SetSortingOrder(order);
                             if (gameMode != GameMode.Vegas)
@@ -4175,16 +4175,16 @@ public class LevelController : MonoBehaviour
                 return;
             }
 
-            bool noFullFlipped = true;
+            bool allRevealed = true;
             foreach (List<Card> pile in tableauStacks)
             {
                 if (pile.Count > 0 && (!pile[0].revealed))
                 {
-                    noFullFlipped = false;
+                    allRevealed = false;
                     break;
                 }
             }
-            if (noFullFlipped && (!autoCollectButton.activeSelf))
+            if (allRevealed && (!autoCollectButton.activeSelf))
             {
                 ShowAutoComplete();
             }
@@ -4289,7 +4289,7 @@ public class LevelController : MonoBehaviour
         }
 
         int targetValue = minFoundation.row + 1;
-        CardIndex maxCardIndex = null;
+        CardIndex nextCardIndex = null;
         for (int i = 0; i < tableauStacks.Length; i++)
         {
             List<Card> pile = tableauStacks[i];
@@ -4300,15 +4300,15 @@ public class LevelController : MonoBehaviour
                 {
                     if (minSuit == null || card.suit == minSuit)
                     {
-                        maxCardIndex = new CardIndex(pile.Count - 1, i);
+                        nextCardIndex = new CardIndex(pile.Count - 1, i);
                         break;
                     }
                 }
             }
         }
-        if (maxCardIndex != null)
+        if (nextCardIndex != null)
         {
-            actions.Add(new CardAction(CardPlaceType.Tableau, maxCardIndex, CardPlaceType.Foundation, minFoundation, CardActionType.MoveCard));
+            actions.Add(new CardAction(CardPlaceType.Tableau, nextCardIndex, CardPlaceType.Foundation, minFoundation, CardActionType.MoveCard));
         }
         else
         {
@@ -4320,32 +4320,32 @@ public class LevelController : MonoBehaviour
                 {
                     if (minSuit == null || card.suit == minSuit)
                     {
-                        maxCardIndex = new CardIndex(i, 0);
+                        nextCardIndex = new CardIndex(i, 0);
                         break;
                     }
                 }
             }
             //find in stock
-            for (int i = 0; maxCardIndex == null && i < stockCards.Count; i++)
+            for (int i = 0; nextCardIndex == null && i < stockCards.Count; i++)
             {
                 Card card = stockCards[i];
                 if (card.value == targetValue)
                 {
                     if (minSuit == null || card.suit == minSuit)
                     {
-                        maxCardIndex = new CardIndex(wasteCards.Count + i, 0);
+                        nextCardIndex = new CardIndex(wasteCards.Count + i, 0);
                         break;
                     }
                 }
             }
             //find
-            if (maxCardIndex != null)
+            if (nextCardIndex != null)
             {
-                if (maxCardIndex.row != wasteCards.Count - 1)
+                if (nextCardIndex.row != wasteCards.Count - 1)
                 {
-                    actions.Add(new CardAction(CardActionType.UseStock, maxCardIndex.row - wasteCards.Count + 1));
+                    actions.Add(new CardAction(CardActionType.UseStock, nextCardIndex.row - wasteCards.Count + 1));
                 }
-                actions.Add(new CardAction(CardPlaceType.Waste, maxCardIndex, CardPlaceType.Foundation, minFoundation, CardActionType.MoveCard));
+                actions.Add(new CardAction(CardPlaceType.Waste, nextCardIndex, CardPlaceType.Foundation, minFoundation, CardActionType.MoveCard));
             }
         }
 

@@ -294,18 +294,18 @@ public class PlayStrategy
             //2. card is unrevealed, firstRevealCardIndex = 0
 
             //find first revealed card index
-            int unrevealCardIndex = 0;
+            int firstRevealCardIndex = 0;
             for (int i = 0; i < tableauCards.Count; i++)
             {
                 if (tableauCards[i].revealed)
                 {
-                    unrevealCardIndex = i;
+                    firstRevealCardIndex = i;
 
                     break;
                 }
             }
 
-            Card underTableauCard = tableauCards[unrevealCardIndex];
+            Card underTableauCard = tableauCards[firstRevealCardIndex];
 
             //waste ->                    tableau(unreveal)
             //foundation x ->             tableau(unreveal)
@@ -376,9 +376,9 @@ public class PlayStrategy
 
             //unreveal -> unreveal next ->        x
             //unreveal -> unreveal next ->        foundation
-            if (unrevealCardIndex + 1 < tableauCards.Count)
+            if (firstRevealCardIndex + 1 < tableauCards.Count)
             {
-                Card unrevealNext = tableauCards[unrevealCardIndex + 1];
+                Card unrevealNext = tableauCards[firstRevealCardIndex + 1];
                 CardIndex cardIndex = MoveToFoundationIndex(foundationStacks, underTableauCard);
                 if (cardIndex != null)
                 {
@@ -394,7 +394,7 @@ public class PlayStrategy
 
                             if (CanAppendCard(top, unrevealNext))
                             {
-                                return new CardAction(CardPlaceType.Tableau, new CardIndex(unrevealCardIndex + 1, tableauIndex),
+                                return new CardAction(CardPlaceType.Tableau, new CardIndex(firstRevealCardIndex + 1, tableauIndex),
                                      CardPlaceType.Tableau, new CardIndex(targetCards.Count, i), CardActionType.MoveCard);
                             }
                         }

@@ -162,11 +162,11 @@ public class Store : MonoBehaviour
         //theme is downloaded, simply apply theme
         ShowLoading();  //show the loading panel
 
-        string tempPath = GetImage.getimage.imagePath;
-        if (File.Exists(tempPath + "/" + id + "/data.json"))
+        string themesPath = GetImage.getimage.imagePath;
+        if (File.Exists(themesPath + "/" + id + "/data.json"))
         {
             HideLoading();  //hide the loading panel
-            ChangeThemeImage(tempPath + "/" + id + "/data.json");    
+            ChangeThemeImage(themesPath + "/" + id + "/data.json");    
             OnCloseClick();
             LevelController.level.SendMessage("HideThemePanel");
         }

@@ -155,11 +155,11 @@ public class ThemeManager : MonoBehaviour {
 	{
 		Vector2 spritePivot = new Vector2(0.5f,0.5f);
 		int left = (NUM_FRAMES_X - 1) * TILE_UNIT_WIDTH;
-		Rect cardBackRect = new Rect (left, 0, TILE_UNIT_WIDTH, TILE_UNIT_HEIGHT);
+		Rect thumbnailRect = new Rect (left, 0, TILE_UNIT_WIDTH, TILE_UNIT_HEIGHT);
 		for (int i = 0; i < cardfaces.Count; i++) 
 		{
 			Texture2D tex = cardfaces [i];
-			cardThemeItems.Add(Sprite.Create(tex, cardBackRect, spritePivot, 100, 0, SpriteMeshType.FullRect));
+			cardThemeItems.Add(Sprite.Create(tex, thumbnailRect, spritePivot, 100, 0, SpriteMeshType.FullRect));
 		}
 	}
 
@@ -324,8 +324,8 @@ public class ThemeManager : MonoBehaviour {
 	{
 		Vector2 spritePivot = new Vector2(0.5f,0.5f);
 		int left = (NUM_FRAMES_X - 1) * TILE_UNIT_WIDTH;
-		Rect cardBackRect = new Rect (left, 0, TILE_UNIT_WIDTH, TILE_UNIT_HEIGHT);
-		cardThemeItems.Insert(1,Sprite.Create(texture, cardBackRect, spritePivot, 100));
+		Rect thumbnailRect = new Rect (left, 0, TILE_UNIT_WIDTH, TILE_UNIT_HEIGHT);
+		cardThemeItems.Insert(1,Sprite.Create(texture, thumbnailRect, spritePivot, 100));
 
 		List<Sprite> sprites = new List<Sprite>();
 		for (int j = 0; j < NUM_FRAMES_Y; ++j) 

@@ -70,16 +70,16 @@ public class UnLockThemes:MonoBehaviour
 	/// </summary>
 	public void LockInit()
 	{	
-		string t = string.Empty;
+		string initialValue = string.Empty;
 		if (IsOldUser ()) {
-			t = "true";
+			initialValue = "true";
 		} else {
-			t = "false";
+			initialValue = "false";
 		}
 		foreach (LockInfo li in lockInfoList) {
 			if(PlayerPrefs.GetString(li.type+"_"+li.id) == string.Empty)
 			{
-				PlayerPrefs.SetString(li.type+"_"+li.id,t);
+				PlayerPrefs.SetString(li.type+"_"+li.id,initialValue);
 			}
 		}
 	}
@@ -144,15 +144,15 @@ public class UnLockThemes:MonoBehaviour
 		// unlocks; at 2 wins nothing does. With masks present it scans them; with none it falls
 		// back to the PlayerPrefs keys, still requiring "false". Returns true if any reward dialog
 		// was opened.
-		GameObject tmp = null;
+		GameObject unlockedMask = null;
 		bool isUnlockDone = false;
-		LockInfo tem = null;
+		LockInfo unlockedInfo = null;
 		if (lockThemeMaskDic.Count > 0) {
 			foreach (var item in lockThemeMaskDic) {
 				if (item.Key.conditions == "won" && (int)item.Key.num == GameRecord.record.gamesWonTrue) {
 					OpenGetThemePanel (item.Key);
-					tmp = item.Value;
-					tem = item.Key;
+					unlockedMask = item.Value;
+					unlockedInfo = item.Key;
 					PlayerPrefs.SetString (item.Key.type + "_" + item.Key.id, "true");
 					isUnlockDone = true;
 				}
@@ -172,9 +172,9 @@ public class UnLockThemes:MonoBehaviour
 
 		// The mask is removed after the loop because a Dictionary cannot change while it is being
 		// enumerated.
-		if (tmp != null) {
-			lockThemeMaskDic.Remove (tem);
-			Destroy (tmp);
+		if (unlockedMask != null) {
+			lockThemeMaskDic.Remove (unlockedInfo);
+			Destroy (unlockedMask);
 		}
 		return isUnlockDone;
 	}
