@@ -20,9 +20,9 @@ public class GameModeStrategy
 
         gameState.cards = cards;
 
-        gameState.actions = new System.Collections.Generic.Stack<CardAction>();
+        gameState.actions = new Stack<CardAction>();
 
-        gameState.tableauStacks = new System.Collections.Generic.List<Card>[PILE_COUNT];
+        gameState.tableauStacks = new List<Card>[PILE_COUNT];
 
         for(int i = 0;i < PILE_COUNT;i++)
         {
@@ -44,7 +44,7 @@ public class GameModeStrategy
         gameState.stockCards = cards.GetRange(index, cards.Count - index);
         gameState.wasteCards = new List<Card>();
 
-        gameState.foundationStacks = new System.Collections.Generic.Stack<Card>[FOUNDATION_COUNT];
+        gameState.foundationStacks = new Stack<Card>[FOUNDATION_COUNT];
         gameState.score = 0;
         gameState.time = 0;
         gameState.moves = 0;
@@ -64,7 +64,7 @@ public class GameModeStrategy
                     foundationCards.Add(card);
                 }
             }
-            gameState.foundationStacks[i] = new System.Collections.Generic.Stack<Card>(foundationCards.OrderBy(key => key.value));
+            gameState.foundationStacks[i] = new Stack<Card>(foundationCards.OrderBy(key => key.value));
         }
 
         //reveal

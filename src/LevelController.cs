@@ -745,8 +745,7 @@ public class LevelController : MonoBehaviour
         {
             MaskFadeOut();
             SetIsShowingDialog(false);
-            GameObject tempPanel = howToPlayPanel;
-            Destroy(tempPanel);
+            Destroy(howToPlayPanel);
             howToPlayPanel = null;
         }
     }
@@ -2247,8 +2246,7 @@ public class LevelController : MonoBehaviour
                 }
                 else
                 {
-                    bool lastWin = lastGameWin;
-                    cards = Card.SovableCards(lastWin);
+                    cards = Card.SovableCards(lastGameWin);
                 }
             }
             actions = new Stack<CardAction>();
@@ -3036,10 +3034,8 @@ public class LevelController : MonoBehaviour
             Card card1 = wasteCards[wasteCards.Count - 3];
             Card card2 = wasteCards[wasteCards.Count - 2];
             Card card3 = wasteCards[wasteCards.Count - 1];
-            Vector3 pos2n = pos1;
-            Vector3 pos3n = pos2;
-            card2.obj.transform.DOMove(pos2n, duration);
-            card3.obj.transform.DOMove(pos3n, duration);
+            card2.obj.transform.DOMove(pos1, duration);
+            card3.obj.transform.DOMove(pos2, duration);
             cardPos = pos3;
         }
         else if (wasteCards.Count == 2)

@@ -7,7 +7,7 @@ public class PlayStrategy
     }
 
     public static CardAction GetMagicMoveAction(List<Card>[] tableauStacks, List<Card> stockCards, List<Card> wasteCards, 
-        System.Collections.Generic.Stack<Card>[] foundationStacks)
+        Stack<Card>[] foundationStacks)
     {
         CardAction action = null;
 
@@ -95,7 +95,7 @@ public class PlayStrategy
     }
 
     public static CardAction GetNextHintAction(List<Card>[] tableauStacks, List<Card> stockCards, List<Card> wasteCards,
-        System.Collections.Generic.Stack<Card>[] foundationStacks)
+        Stack<Card>[] foundationStacks)
     {
         //1.check the last revealed card in tableau stack, if can move to foundation, return the action
         CardAction action = GetUnvealHintAction(tableauStacks, foundationStacks);
@@ -177,11 +177,11 @@ public class PlayStrategy
         return c.revealed && c.IsBlack() != a.IsBlack() && c.value == a.value + 1;
     }
 
-    public static CardIndex MoveToFoundationIndex(System.Collections.Generic.Stack<Card>[] foundationStacks, Card card)
+    public static CardIndex MoveToFoundationIndex(Stack<Card>[] foundationStacks, Card card)
     {
         for (int i = 0; i < foundationStacks.Length; i++)
         {
-            System.Collections.Generic.Stack<Card> stack = foundationStacks[i];
+            Stack<Card> stack = foundationStacks[i];
             bool match = false;
             if (stack.Count > 0)
             {
@@ -200,7 +200,7 @@ public class PlayStrategy
         return null;
     }
 
-    static CardAction GetUnvealHintAction(List<Card>[] tableauStacks, System.Collections.Generic.Stack<Card>[] foundationStacks)
+    static CardAction GetUnvealHintAction(List<Card>[] tableauStacks, Stack<Card>[] foundationStacks)
     {
         for (int tableauIndex = 0; tableauIndex < tableauStacks.Length; tableauIndex++)
         {
@@ -227,7 +227,7 @@ public class PlayStrategy
                 {
                     for (int i = 0; i < foundationStacks.Length; i++)
                     {
-                        System.Collections.Generic.Stack<Card> foundation = foundationStacks[i];
+                        Stack<Card> foundation = foundationStacks[i];
                         bool match = false;
                         if (foundation.Count > 0)
                         {
@@ -274,7 +274,7 @@ public class PlayStrategy
     }
 
 
-    static CardAction GetIndirectUnvealHintAction(List<Card>[] tableauStacks, System.Collections.Generic.Stack<Card>[] foundationStacks, List<Card> wasteCards)
+    static CardAction GetIndirectUnvealHintAction(List<Card>[] tableauStacks, Stack<Card>[] foundationStacks, List<Card> wasteCards)
     {
         for (int tableauIndex = 0; tableauIndex < tableauStacks.Length; tableauIndex++)
         {
@@ -346,7 +346,7 @@ public class PlayStrategy
             //foundation x -> tableau(unreveal)
             for (int i = 0; i < foundationStacks.Length; i++)
             {
-                System.Collections.Generic.Stack<Card> foundation = foundationStacks[i];
+                Stack<Card> foundation = foundationStacks[i];
                 if (foundation.Count > 0 && CanAppendCard(foundation.Peek(), underTableauCard))
                 {
                     Card topFoundationCard = foundation.Peek();
@@ -406,7 +406,7 @@ public class PlayStrategy
         return null;
     }
 
-    static CardAction GetEmptyTableauHintAction(List<Card>[] tableauStacks, System.Collections.Generic.Stack<Card>[] foundationStacks)
+    static CardAction GetEmptyTableauHintAction(List<Card>[] tableauStacks, Stack<Card>[] foundationStacks)
     {
         for (int tableauIndex = 0; tableauIndex < tableauStacks.Length; tableauIndex++)
         {
@@ -424,7 +424,7 @@ public class PlayStrategy
                 {
                     for (int i = 0; i < foundationStacks.Length; i++)
                     {
-                        System.Collections.Generic.Stack<Card> foundation = foundationStacks[i];
+                        Stack<Card> foundation = foundationStacks[i];
                         bool match = false;
                         if (foundation.Count > 0)
                         {
@@ -474,11 +474,11 @@ public class PlayStrategy
     // out 3 of heart
     // in 4 of diamond
     // unreveal 2 of diamond, 1 of hearts, 1 of spdaes
-    static CardAction GetMoveToFoundationIndirect(List<Card>[] tableauStacks, System.Collections.Generic.Stack<Card>[] foundationStacks)
+    static CardAction GetMoveToFoundationIndirect(List<Card>[] tableauStacks, Stack<Card>[] foundationStacks)
     {
         for (int foundationIndex = 0; foundationIndex < foundationStacks.Length; foundationIndex++)
         {
-            System.Collections.Generic.Stack<Card> foundationCards = foundationStacks[foundationIndex];
+            Stack<Card> foundationCards = foundationStacks[foundationIndex];
             if (foundationCards.Count == 0)
                 continue;
 

@@ -126,7 +126,7 @@ public class Store : MonoBehaviour
         List<GameObject> themesGameObject = new List<GameObject>();
         for (int i = 0; i < themes.Length; i++)
         {
-            GameObject theme = Instantiate(themeprefab, themegrid.transform) as GameObject;
+            GameObject theme = Instantiate(themeprefab, themegrid.transform);
             theme.name = themes[i].thumbnail;
             themesGameObject.Add(theme);
             //force the delegate get the lastest value from the close

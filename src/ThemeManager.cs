@@ -607,10 +607,7 @@ public class ThemeManager : MonoBehaviour {
 					shouldDownloadNext = true;
 				}));
 
-				yield return new WaitUntil(()=>{
-					bool flag = true;
-					return shouldDownloadNext == flag;
-				});
+				yield return new WaitUntil(() => shouldDownloadNext);
 
 				shouldDownloadNext = false;
 			}

@@ -86,16 +86,13 @@ namespace IxriTra{
 			isLoading = true;
 			highKeyCount = adConfig.load_type;
 			AD[] ads = adConfig.ads.OrderBy (key => key.priority).ToArray ();
-			bool isZeroAd = true;
-			if (isZeroAd){
-				loadingADs.Clear();
-				foreach (AD ad in ads) {
-					PriorityInterstitialAD padInAd = new PriorityInterstitialAD ();
-					padInAd.priority = ad.priority;
-					padInAd.key = ad.key;
+			loadingADs.Clear();
+			foreach (AD ad in ads) {
+				PriorityInterstitialAD padInAd = new PriorityInterstitialAD ();
+				padInAd.priority = ad.priority;
+				padInAd.key = ad.key;
 
-					loadingADs.Add (padInAd);
-				}
+				loadingADs.Add (padInAd);
 			}
 
 			int totalCount = 0, completeCount = 0;
