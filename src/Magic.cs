@@ -293,7 +293,7 @@ public class Magic : MonoBehaviour {
               if (CanLookADTime <= 0) {
                      CloseAdVideoButton();
                      SwitchVideoLoadImage(false);
-              }else if (CanLookADTime > 0) {
+              }else {
                      if (isVideoAdLoading) {
                             SwitchVideoLoadImage(true);
                      }
